@@ -13,14 +13,6 @@ namespace Y2
 		public const int MaxResNum = 1020;
 	}
 	
-	public enum ViewType
-	{
-		Category,
-		BoardList,
-		ThreadList,
-		Thread,
-	}
-	
 	public enum FavoriteItemType
 	{
 		BOARD,
@@ -32,11 +24,20 @@ namespace Y2
 	/// </summary>
 	public enum ThreadListColumn
 	{
-		[Lorvotor._2ch.Description("No")] No,
+		[Lorvotor._2ch.Description("No")] ThreadNo,
 		[Lorvotor._2ch.Description("ﾀｲﾄﾙ")] Title,
 		[Lorvotor._2ch.Description("ﾚｽ")] ResNum,
 		[Lorvotor._2ch.Description("勢")] Rate,
-		[Lorvotor._2ch.Description("新")] NewNum,
+		[Lorvotor._2ch.Description("新")] NewReskNum,
+	}
+
+	/// <summary>
+	/// レスの抽出方法
+	/// </summary>
+	public enum Y2chSampleType
+	{
+		SampleById,
+		SampleByAnchored,
 	}
 
 	public enum ThreadListViewMode

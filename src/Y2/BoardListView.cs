@@ -84,12 +84,12 @@ namespace Y2
 			LoadList();
 		}
         /// <summary>
-        /// Items are appended without clearing the list first, so calling this twice duplicates
-        /// every board.
+        /// The list is cleared first, so it can be reloaded after the menu is downloaded.
         /// </summary>
         public void LoadList()
         {
             m_MainList.BeginUpdate();
+            m_MainList.Items.Clear();
             foreach (string category in _2chManager.Instance.Menu.Categories)
             {
                 foreach (BoardInfo board in _2chManager.Instance.Menu.GetBoards(category))

@@ -502,7 +502,7 @@ namespace Y2
 				// match the current menu.
 				BoardInfo b = _2chManager.Instance.Menu.GetBoardInfo(fItem.CategoryName, fItem.BoardName);
 
-				MainForm.GetInstance().SetView(ViewType.BOARD, b);
+				MainForm.GetInstance().SetView(ViewType.ThreadList, b);
 				this.DialogResult = DialogResult.OK;
 			}
 			else if(fItem.ItemType == FavoriteItemType.THREAD)
@@ -515,7 +515,7 @@ namespace Y2
 				// The saved title is placed on the thread info before it is shown.
 				tInfo.Title = fItem.Title;
 
-				MainForm.GetInstance().SetView(ViewType.THREAD, tInfo);
+				MainForm.GetInstance().SetView(ViewType.Thread, tInfo);
 				this.DialogResult = DialogResult.OK;
 			}
 		}

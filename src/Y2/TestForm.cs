@@ -51,7 +51,7 @@ namespace Y2
 
 		private void menuItem2_Click(object sender, System.EventArgs e)
 		{
-			Dat d = this.y2chBox1.Dat;
+			Y2chDat d = this.y2chBox1.Dat;
 			Lorvotor.Windows.PaintInfoEx p = new PaintInfoEx(y2chBox1.m_Internal);
 
 			StopWatch sw = new StopWatch();

@@ -9,7 +9,6 @@ using Lorvotor;
 using Lorvotor.Windows;
 using Lorvotor.Common;
 using Lorvotor._2ch;
-using Lorvotor._2ch.ThreadInfoExtension;
 using System.Collections;
 
 namespace Y2
@@ -788,7 +787,7 @@ namespace Y2
                     if(m_MainList.FocusedItem != null && m_MainList.FocusedItem.Tag != null)
                     {
                         info = (ThreadInfo)m_MainList.FocusedItem.Tag;
-                        MainForm.GetInstance().SetView(ViewType.ThreadView, info);
+                        MainForm.GetInstance().SetView(ViewType.Thread, info);
                         e.Handled = true;
                     }
                     break;
@@ -905,7 +904,7 @@ namespace Y2
             var list = Util.Enumerate<ThreadListColumn>();
 
             int width = 0;
-            int vscollWidth = Win32.GetSystemMetrics(SystemMetrics.SM_CXVSCROLL);
+            int vscollWidth = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
             switch (m_ViewMode)
             {
                     // ﾘｽﾄのX端まで表示

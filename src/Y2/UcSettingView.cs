@@ -3,12 +3,9 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Drawing;
 
-using Lorvotor._2chBbs;
 using Lorvotor._2ch;
 using belnoro;
-using belnoro.Text;
 using belnoro.Windows.Uc;
-using belnoro.Windows.Dialogs;
 using Lorvotor.Common;
 using Regex = System.Text.RegularExpressions.Regex;
 using Match = System.Text.RegularExpressions.Match;

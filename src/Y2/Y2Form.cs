@@ -6,7 +6,6 @@ using Lorvotor.Net;
 using Lorvotor.Windows;
 using Lorvotor._2ch;
 using Lorvotor.Common;
-using Lorvotor.Url;
 using System.Collections.Generic;
 
 

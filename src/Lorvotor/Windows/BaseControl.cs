@@ -126,5 +126,6 @@ namespace Lorvotor.Windows
 		On,
 		Off,
 		Disable,
+		Inherit,
 	}
 }

@@ -8,6 +8,7 @@ namespace Lorvotor.Windows
     public class ControlHooker : IDisposable
     {
         public delegate int WndProcDelegate(IntPtr hwnd, UInt32 msg, UInt32 wParam, Int32 lParam);
+        public const uint WM_KEYDOWN = 0x100, WM_KEYUP = 0x101;
 
         bool m_Disposed = false;
         IntPtr m_OldWndProc;

@@ -6,12 +6,9 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using ThreadT = System.Threading.Thread;
 
-using Lorvotor._2chBbs;
 using Lorvotor._2ch;
 using belnoro;
-using belnoro.Text;
 using belnoro.Windows.Uc;
-using belnoro.Windows.Dialogs;
 using Lorvotor.Windows;
 using Lorvotor.Common;
 

@@ -79,7 +79,7 @@ namespace Lorvotor.Windows {
 
         public void FillRect(Rectangle rect, Color color) {
             DrawInfo d = new DrawInfo();
-            d.command = (int)RenderCommand.FillRect;
+            d.command = (int)DrawCommand.FillRectangle;
             d.rect = Win32.RECT.FromRectangle(rect);
             d.fore = (uint)Win32.RGB(color);
             m_Commands.Add(d);
@@ -92,7 +92,7 @@ namespace Lorvotor.Windows {
 
         public void DrawRect(Rectangle rect, Color color) {
             DrawInfo d = new DrawInfo();
-            d.command = (int)RenderCommand.DrawRect;
+            d.command = (int)DrawCommand.Rectangle;
             d.rect = Win32.RECT.FromRectangle(rect);
             d.fore = (uint)Win32.RGB(color);
             m_Commands.Add(d);
@@ -105,7 +105,7 @@ namespace Lorvotor.Windows {
 
         public void DrawText(string text, Rectangle clip, Font font, Color fore, Color back, uint dt_flags) {
             DrawInfo d = new DrawInfo();
-            d.command = (int)RenderCommand.DrawText;
+            d.command = (int)DrawCommand.Text;
             d.fore = (uint)Win32.RGB(fore);
             d.back = (uint)Win32.RGB(back);
             d.rect = Win32.RECT.FromRectangle(clip);

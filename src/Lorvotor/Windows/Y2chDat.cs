@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Drawing;
 
-using URL                 = Lorvotor.Url.URL;
-using ItemChangedReason   = Lorvotor._2ch.ItemChangedReason;
 using FileShareMode       = System.IO.FileShare;
-using FileDialog          = Lorvotor.Windows.FileDialog;
 
 
 

@@ -1,7 +1,6 @@
 using System;
 
 using Lorvotor.Common;
-using Lorvotor.Text;
 using Lorvotor._2ch;
 namespace Lorvotor.Windows
 {

@@ -162,20 +162,20 @@ namespace Lorvotor.Windows {
 					case HorizontalAlignment.Left:
 						break;
 					case HorizontalAlignment.Center:
-						hVert |= DCF.CENTER;
+						hVert |= Win32.DT_CENTER;
 						break;
 					case HorizontalAlignment.Right:
-						hVert |= DCF.RIGHT;
+						hVert |= Win32.DT_RIGHT;
 						break;
 				}
 				switch (TextVAlign) {
 					case VerticalAlignment.Top:
 						break;
 					case VerticalAlignment.Center:
-						hVert |= DCF.VCENTER;
+						hVert |= Win32.DT_VCENTER;
 						break;
 					case VerticalAlignment.Bottom:
-						hVert |= DCF.BOTTOM;
+						hVert |= Win32.DT_BOTTOM;
 						break;
 				}
 				paint.FillRect(rect, BackColor);

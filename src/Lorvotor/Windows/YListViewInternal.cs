@@ -300,6 +300,9 @@ namespace Lorvotor.Windows
             m_Columns.ListView = parent;
             m_Items.ListView = parent;
             Font = new Font("MS UI Gothic", 12, FontStyle.Regular);
+            // Set, not inherited: the parent YListView reads its colours from here.
+            ForeColor = SystemColors.WindowText;
+            BackColor = SystemColors.Window;
 
             SuspendLayout();
             Controls.Add(m_VScrollBar);

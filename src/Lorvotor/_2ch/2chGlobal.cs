@@ -7,7 +7,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using System.Net;
 using System.Threading;
 
-using Lorvotor.Collections;
 using Lorvotor.Common;
 
 ///////////////////////// Lorvotor.2ch //////////////////////////
@@ -338,7 +337,7 @@ namespace Lorvotor._2ch {
 		public void Save() {
 			// Threads with no downloaded bytes are never written to XML.
 			if (Range > 0) {
-				Util.SerializeObject(XmlPath, this);
+				Util.SerializeObject<ThreadInfo>(XmlPath, this);
 			}
 		}
 

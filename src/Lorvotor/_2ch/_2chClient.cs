@@ -10,7 +10,6 @@ using System.Text;
 
 using MemorySteam = System.IO.MemoryStream;
 
-using URL       = Lorvotor.Url.URL;
 
 
 

@@ -112,7 +112,7 @@ namespace Lorvotor._2ch {
         /// be read, the defaults are used instead.
         /// </summary>
         private _2chManager() {
-            m_RootPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            m_RootPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             try {
                 m_Config = Util.DeserializeObject<_2chConfig>(m_RootPath + "\\Y2.config");

@@ -1,0 +1,11 @@
+using System;
+
+namespace Lorvotor.Internet
+{
+	/// <summary>
+	/// ブラウザ管理
+	/// </summary>
+	public class Y2BrowserManager
+	{
+	}
+}
