@@ -123,9 +123,9 @@ namespace Y2
 			textSearch.Text = Config.SearchWord;
 			textSearch.DisableUpDown = true;
 			textSearch.Font = textBoxMessage.Font;
-			// Assigning Message to itself rebuilds the label text with the saved search word in
-			// front.
-			Message = Message;
+			// Assigning the label's first text as the message rebuilds it with the saved search
+			// word in front.
+			Message = textBoxMessage.Text;
 
 			AutoFitMessageBox();
 

@@ -37,6 +37,10 @@ namespace Lorvotor.Windows
 			m_Position.LineIndexInRes = 0;
 			m_Position.CharIndexInRes = 0;
 			m_Parent = parent;
+			// Set, not inherited: the parent Y2chBox reads its font and colours from here.
+			Font = new Font(FontFamily.GenericSansSerif, 9, FontStyle.Regular);
+			ForeColor = SystemColors.WindowText;
+			BackColor = SystemColors.Window;
 			m_Parent.m_VScrollBar.ValueChanged += new EventHandler(m_VScrollBar_ValueChanged);
 		}
 

@@ -343,7 +343,8 @@ namespace Lorvotor.Windows
             m_VScrollBar.Minimum = display_lines - 1;
             // Example: 10 rows and 50 items give Minimum 9, Maximum 58 and LargeChange 10. The
             // highest reachable value is 58 - 10 + 1 = 49, which puts the top at item 40.
-            m_VScrollBar.Maximum = Items.Count - 1 + display_lines - 1;
+            // With fewer items than rows Maximum stays at Minimum, so the value below is in range.
+            m_VScrollBar.Maximum = Math.Max(Items.Count - 1, 0) + display_lines - 1;
             // Setting Value here would raise ValueChanged and scroll a second time. The flag makes
             // the handler ignore it.
             m_fDisableScroll = true;
@@ -527,9 +528,8 @@ namespace Lorvotor.Windows
             
 			// 枠外
             Rectangle rc = new Rectangle(rect.Left, y, rect.Width, rect.Bottom - y);
-            // The clip is reset so the fill below the rows also covers area outside the paint
-            // event's clip.
-            pi.g.ResetClip();
+            // The fill goes through the HDC, which the paint event's clip does not limit; the
+            // Graphics itself is busy while its HDC is out.
             pi.FillRect(rc, BackColor);
 
             pi.Dispose();
