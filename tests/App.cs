@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using Lorvotor._2ch;
+using Lorvotor.Common;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Y2.Tests
+{
+	/// <summary>
+	/// Runs the program as its Main does, on one UI thread that every test shares.
+	/// </summary>
+	public static class App
+	{
+		static readonly BlockingCollection<Action> s_Work = new BlockingCollection<Action>();
+
+		static App()
+		{
+			Thread t = new Thread(() => { foreach (Action a in s_Work.GetConsumingEnumerable()) a(); });
+			t.IsBackground = true;
+			t.SetApartmentState(ApartmentState.STA);
+			t.Start();
+		}
+
+		/// <summary>Runs the action on the UI thread and waits for it.</summary>
+		public static void Ui(Action action)
+		{
+			Exception error = null;
+			using (ManualResetEventSlim done = new ManualResetEventSlim())
+			{
+				s_Work.Add(() => { try { action(); } catch (Exception e) { error = e; } done.Set(); });
+				done.Wait();
+			}
+			if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+		}
+
+		/// <summary>The folder of Y2.exe, where Y2.config and key.ini are kept.</summary>
+		public static string Root
+		{
+			get { return Path.GetDirectoryName(typeof(MainForm).Assembly.Location); }
+		}
+
+		/// <summary>Removes what an earlier start left, so the next start is a first one.</summary>
+		public static void Fresh()
+		{
+			foreach (string f in new[] { "Y2.config", "key.ini" })
+				File.Delete(Path.Combine(Root, f));
+			if (Directory.Exists(Path.Combine(Root, "log")))
+				Directory.Delete(Path.Combine(Root, "log"), true);
+			NewManager();
+		}
+
+		/// <summary>A new _2chManager, as a new process would make, reading Y2.config and key.ini.</summary>
+		public static _2chManager NewManager()
+		{
+			typeof(_2chManager).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			return _2chManager.Instance;
+		}
+
+		/// <summary>Starts the program as Main does (on the UI thread).</summary>
+		public static MainForm Start()
+		{
+			NewManager();
+			TextMeasure.Initialize(_2chManager.Instance.Config.LogPath);
+			MainForm form = new MainForm();
+			form.Show();
+			Pump();
+			return form;
+		}
+
+		/// <summary>操作→終了, then what Main does after the message loop.</summary>
+		public static void Exit(MainForm form)
+		{
+			Click(form, "menuItemExit");
+			Pump();
+			TextMeasure.Terminate();
+		}
+
+		public static void Pump()
+		{
+			for (int i = 0; i < 20; i++) Application.DoEvents();
+		}
+
+		public static T Field<T>(object owner, string name)
+		{
+			for (Type t = owner.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+				if (f != null) return (T)f.GetValue(owner);
+			}
+			throw new MissingFieldException(owner.GetType().Name, name);
+		}
+
+		/// <summary>Clicks a menu item held in a field of the form.</summary>
+		public static void Click(object owner, string menuItem)
+		{
+			Field<MenuItem>(owner, menuItem).PerformClick();
+			Pump();
+		}
+	}
+}

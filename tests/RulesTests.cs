@@ -1,0 +1,93 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Windows.Forms;
+using Lorvotor._2ch;
+using Lorvotor.Common;
+using Xunit;
+
+namespace Y2.Tests
+{
+	public class RulesTests
+	{
+		[Fact]
+		public void BbsMenuListsCategoriesWithTheirBoardsAndSkipsOtherHosts()
+		{
+			App.Ui(() =>
+			{
+				App.Fresh();
+				string menu = "<BR><BR><B>ニュース</B><BR>\n"
+					+ "<A HREF=http://news.2ch.net/newsplus/>ニュース速報+</A><br>\n"
+					+ "<A HREF=http://www.example.com/other/>よそ</A><br>\n"
+					+ "<BR><BR><B>空</B><BR>\n"
+					+ "<BR><BR><B>地域</B><BR>\n"
+					+ "<A HREF=http://kanto.machi.to/tokyo/>東京</A><br>\n";
+				Util.WriteTextFile(_2chManager.Instance.Config.LogPath + "\\bbsmenu.html", _2chManager.MS932, menu);
+				BbsMenu m = new BbsMenu();
+				m.Load();
+				Assert.Equal(new[] { "ニュース", "地域" }, m.Categories.ToArray());
+				BoardInfo news = Assert.Single(m.GetBoards("ニュース"));
+				Assert.Equal("news.2ch.net", news.Host);
+				Assert.Equal("newsplus", news.BoardKey);
+				Assert.Equal("ニュース速報+", news.BoardName);
+				Assert.True(m.GetBoardInfo("地域", "tokyo").IsMachiBbs);
+			});
+		}
+
+		[Fact]
+		public void ThreadInfoCountsUnreadAndNewPosts()
+		{
+			ThreadInfo t = new ThreadInfo();
+			t.ResNum = 10;
+			Assert.Equal(0, t.NewResNum);
+			t.YetNum = 6;
+			Assert.Equal(4, t.NewResNum);
+			t.CurNo = 4;
+			Assert.Equal(4, t.ReadNo);
+			Assert.Equal(2, t.Remain);
+			t.CurNo = 2;
+			Assert.Equal(4, t.ReadNo);
+			t.ReadNo = 12;
+			Assert.Equal(0, t.Remain);
+			Assert.Equal(12, t.ResNum);
+		}
+
+		[Fact]
+		public void ParseAnchorReadsListsAndRangesUpToTheLastPost()
+		{
+			Assert.Equal(new[] { 1, 2, 3, 5 }, StrUtil.ParseAnchor(">>1-3, 5", 100).ToArray());
+			Assert.Equal(new[] { 8, 9, 10 }, StrUtil.ParseAnchor("&gt;&gt;8-", 10).ToArray());
+			Assert.Equal(new[] { 5 }, StrUtil.ParseAnchor(">>5-3", 10).ToArray());
+		}
+
+		[Fact]
+		public void IniFileWritesAndReadsBackEveryKey()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "y2-test.ini");
+			IniFile ini = new IniFile(path);
+			ini.SetString("名前", "値 です");
+			ini.SetInt("Count", 42);
+			ini.Save();
+			IniFile read = new IniFile(path);
+			Assert.Equal("値 です", read.GetString("名前", "").TrimEnd('\r'));
+			Assert.Equal(42, read.GetInt("Count", 0));
+			Assert.Equal(-1, read.GetInt("Missing", -1));
+		}
+
+		[Fact]
+		public void EveryEmbeddedKeyBindingNamesAFunctionWithALabel()
+		{
+			App.Fresh();
+			string path = Path.Combine(App.Root, "key.ini");
+			SortedList keys = IniFile.ReadIniFile(path);
+			Assert.Equal(23, keys.Count);
+			foreach (string name in keys.Keys)
+			{
+				_2chFunction f = (_2chFunction)Enum.Parse(typeof(_2chFunction), name.Split('_')[0], true);
+				Assert.NotEqual(_2chFunction.None, f);
+				Assert.NotEqual("", Util.GetDescriptionAttribute(f));
+				Assert.Equal(f, _2chManager.Instance.KeyToFunc((Keys)int.Parse((string)keys[name])));
+			}
+		}
+	}
+}
