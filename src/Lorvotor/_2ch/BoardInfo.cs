@@ -22,9 +22,9 @@ namespace Lorvotor._2ch
         }
 
         static readonly string[] m_Serch2chSortText = new string[]{
-            "SCEND=A&SORT=CREATED",
+            "SCEND=A&SORT=MODIFIED",
             "SCEND=A&SORT=NPOSTS",
-            "SCEND=A&SORT=MODIFIED"
+            "SCEND=A&SORT=CREATED"
         };
 
         private const string search_token1 = "<dt><a href=\"http://";
