@@ -111,7 +111,7 @@ class Handler(BaseHTTPRequestHandler):
         if host == "menu.2ch.net" and path == "/bbsmenu.html":
             return self.bbsmenu()
         if host == "find.2ch.net":
-            return self.find(urllib.parse.parse_qs(query))
+            return self.find(urllib.parse.parse_qs(query, encoding="euc_jp"))
         if len(parts) >= 3 and parts[0] == "bbs" and parts[1] == "offlaw.cgi":
             return self.offlaw(host, parts[2], parts[3] if len(parts) > 3 else "",
                                parts[4] if len(parts) > 4 else "")
@@ -198,8 +198,7 @@ class Handler(BaseHTTPRequestHandler):
         self.answer(200, out.encode(SJIS), [("Content-Type", "text/plain")])
 
     def find(self, q):
-        word = urllib.parse.unquote_to_bytes(q.get("STR", [""])[0]).decode("euc_jp", "replace") \
-            if "STR" in q else ""
+        word = q.get("STR", [""])[0]
         found = []
         for category, url, name in read_lines("menu.txt"):
             u = urllib.parse.urlsplit(url)

@@ -105,3 +105,22 @@ namespace Y2.Tests
 		}
 	}
 }
+
+namespace Y2.Tests
+{
+	public static class Wait
+	{
+		/// <summary>Pumps the UI thread until the condition holds (at most 20 s).</summary>
+		public static void Until(Func<bool> condition)
+		{
+			System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+			while (!condition())
+			{
+				if (sw.Elapsed.TotalSeconds > 20) throw new TimeoutException();
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+			App.Pump();
+		}
+	}
+}

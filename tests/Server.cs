@@ -1,0 +1,56 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Y2.Tests
+{
+	/// <summary>
+	/// The stub 2ch server on a free port, serving a copy of tests/data; the program reaches it
+	/// through http_proxy as the README's start command does.
+	/// </summary>
+	public static class Server
+	{
+		static Process s_Process;
+		public static readonly string Data = Path.Combine(Path.GetTempPath(), "y2-test-data");
+
+		static string Source(string name)
+		{
+			string dir = App.Root;
+			while (!File.Exists(Path.Combine(dir, "stubs", "bbs_server.py"))) dir = Path.GetDirectoryName(dir);
+			return Path.Combine(dir, name);
+		}
+
+		/// <summary>Starts the server once, and lays its data anew.</summary>
+		public static void Start()
+		{
+			if (Directory.Exists(Data)) Directory.Delete(Data, true);
+			Copy(Source("tests/data"), Data);
+			if (s_Process != null) return;
+			ProcessStartInfo info = new ProcessStartInfo("python3", "\"" + Source("stubs/bbs_server.py") + "\" \"" + Data + "\" 0");
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			info.RedirectStandardError = true;
+			s_Process = Process.Start(info);
+			s_Process.ErrorDataReceived += (s, e) => { };
+			s_Process.BeginErrorReadLine();
+			string port = s_Process.StandardOutput.ReadLine();
+			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { s_Process.Kill(); } catch { } };
+		}
+
+		static void Copy(string from, string to)
+		{
+			Directory.CreateDirectory(to);
+			foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+			foreach (string d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
+		}
+
+		/// <summary>Appends a post to a thread of the server's data, as another reader would.</summary>
+		public static void AddPost(string board, string key, string body)
+		{
+			string path = Path.Combine(Data, board, "dat", key + ".dat");
+			File.AppendAllText(path, "名無し<><>2023/11/16(木) 10:00:00 ID:zzzz0000<> " + body + " <>\n", System.Text.Encoding.GetEncoding(932));
+			File.SetLastWriteTime(path, DateTime.Now.AddSeconds(5));
+		}
+	}
+}
