@@ -49,7 +49,7 @@ namespace Y2.Tests
 		/// <summary>Removes what an earlier start left, so the next start is a first one.</summary>
 		public static void Fresh()
 		{
-			foreach (string f in new[] { "Y2.config", "key.ini" })
+			foreach (string f in new[] { "Y2.config", "key.ini", "thread.his", "threadlist.his", "favorite.xml" })
 				File.Delete(Path.Combine(Root, f));
 			if (Directory.Exists(Path.Combine(Root, "log")))
 				Directory.Delete(Path.Combine(Root, "log"), true);

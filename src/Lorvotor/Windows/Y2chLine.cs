@@ -259,7 +259,10 @@ namespace Lorvotor.Windows
 			m_TopIndexes.Add(pair);
 			m_CharLength = 0;
 
-			if(m_IsSeparator)return 1;
+			if(m_IsSeparator){
+				m_ShowWordsCache = new List<Y2chWord>[1];
+				return 1;
+			}
 
 			int wi = 0;
 			int lc = 0;
