@@ -82,6 +82,36 @@ namespace Y2.Tests
 			TextMeasure.Terminate();
 		}
 
+		/// <summary>
+		/// Answers the modal forms (dialogs, message boxes) that open next, in turn: each answer
+		/// gets the form, reads it and closes it.
+		/// </summary>
+		public static void Answer(params Action<Form>[] answers)
+		{
+			System.Collections.Generic.Queue<Action<Form>> queue = new System.Collections.Generic.Queue<Action<Form>>(answers);
+			System.Collections.Generic.List<Form> seen = new System.Collections.Generic.List<Form>();
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 50;
+			timer.Tick += (s, e) =>
+			{
+				foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
+				{
+					if (!f.Modal || !f.Visible || seen.Contains(f)) continue;
+					seen.Add(f);
+					if (queue.Count == 1) timer.Stop();
+					queue.Dequeue()(f);
+					return;
+				}
+			};
+			timer.Start();
+		}
+
+		/// <summary>The text of a message box.</summary>
+		public static string MessageText(Form box)
+		{
+			return Field<string>(box, "msgbox_text");
+		}
+
 		public static void Pump()
 		{
 			for (int i = 0; i < 20; i++) Application.DoEvents();

@@ -302,9 +302,12 @@ namespace Y2
             {
                 MenuItem item = m_MenuRoot.MenuItems[0];
                 m_MenuRoot.MenuItems.RemoveAt(0);
-                // Only the first entry is disposed each time round, and that also covers the
-                // shared separator and settings menu.
-                item.Dispose();
+                // The history entries are disposed; the shared separator and settings menu are
+                // kept, since disposing a menu disposes its items too.
+                if (item != m_MenuSeparator && item != m_MenuSettingRoot)
+                {
+                    item.Dispose();
+                }
             }
 
             if (m_History.Count == 0)

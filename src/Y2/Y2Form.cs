@@ -73,9 +73,9 @@ namespace Y2
 			}
 			else if(m_Index == 4)
 			{
-				// 数字の項目
-				int f = int.Parse( a11.Text );
-				int f2 = int.Parse( b11.Text );
+				// 数字の項目 (no new posts is an empty cell)
+				int f = a11.Text == "" ? 0 : int.Parse( a11.Text );
+				int f2 = b11.Text == "" ? 0 : int.Parse( b11.Text );
 				return f2.CompareTo( f );
 			}
 			else
