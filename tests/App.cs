@@ -112,6 +112,20 @@ namespace Y2.Tests
 			return Field<string>(box, "msgbox_text");
 		}
 
+		/// <summary>A key pressed on the main window (bound keys act through key.ini).</summary>
+		public static void Key(MainForm form, Keys key)
+		{
+			typeof(MainForm).GetMethod("MainForm_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(form, new object[] { form, new KeyEventArgs(key) });
+			Pump();
+		}
+
+		/// <summary>The message bar's text.</summary>
+		public static string Message(MainForm form)
+		{
+			return Field<Lorvotor.Windows.YLabel>(form, "textBoxMessage").Text;
+		}
+
 		public static void Pump()
 		{
 			for (int i = 0; i < 20; i++) Application.DoEvents();

@@ -20,6 +20,11 @@ namespace Y2.Tests
 			return App.Field<Y2chBox>(view, "m_TextBox");
 		}
 
+		internal static Y2chBox Box2(Form f)
+		{
+			return App.Field<Y2chBox>(f, "m_TextBox");
+		}
+
 		internal static MainForm StartWithMenu()
 		{
 			App.Fresh();

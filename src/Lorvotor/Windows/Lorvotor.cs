@@ -251,9 +251,11 @@ namespace Lorvotor.Windows {
 		// Y2chBox::JumpRes
 		//-----------------------
 		public void JumpRes(int res_no){
-			// Numbers past the last post are clamped to the last index; a negative line index
-			// means the post has no shown line, and the view stays where it is.
-			if(res_no >= Dat.ResNum){ res_no = Dat.ResNum - 1;}
+			// Numbers past the last post are clamped to the last post, and numbers before the
+			// first to the first; a negative line index means the post has no shown line, and the
+			// view stays where it is.
+			if(res_no > Dat.MaxResNo){ res_no = Dat.MaxResNo;}
+			if(Dat.ResNum > 0 && res_no < Dat.Items[0].ResNo){ res_no = Dat.Items[0].ResNo;}
 
 			int idx = m_Dat.ResToShowLine(res_no);
 			if(idx < 0){ return;}
