@@ -168,16 +168,17 @@ class Handler(BaseHTTPRequestHandler):
             return self.answer(404, page("404", "Not Found"))
         mtime = int(os.path.getmtime(path))
         headers = [("Last-Modified", email.utils.formatdate(mtime, usegmt=True)), ("Content-Type", "text/plain")]
+        with open(path, "rb") as f:
+            data = f.read()
+        m = re.match(r"bytes=(\d+)-", self.headers.get("Range") or "")
         since = self.headers.get("If-Modified-Since")
-        if since:
+        # Last-Modified has whole seconds: bytes past the range asked for are new all the same
+        if since and not (m and int(m.group(1)) < len(data)):
             try:
                 if mtime <= email.utils.parsedate_to_datetime(since).timestamp():
                     return self.answer(304, b"", headers)
             except (TypeError, ValueError):
                 pass
-        with open(path, "rb") as f:
-            data = f.read()
-        m = re.match(r"bytes=(\d+)-", self.headers.get("Range") or "")
         if m:
             start = int(m.group(1))
             if start >= len(data):

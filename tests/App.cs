@@ -35,7 +35,8 @@ namespace Y2.Tests
 			using (ManualResetEventSlim done = new ManualResetEventSlim())
 			{
 				s_Work.Add(() => { try { action(); } catch (Exception e) { error = e; } done.Set(); });
-				done.Wait();
+				if (!done.Wait(TimeSpan.FromMinutes(2))) throw new TimeoutException("the UI thread did not finish; open forms: "
+					+ string.Join(", ", new System.Collections.ArrayList(Application.OpenForms).ToArray()) + "; requests: " + string.Join(" / ", Server.Log.ToArray()));
 			}
 			if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
 		}
@@ -98,8 +99,10 @@ namespace Y2.Tests
 				{
 					if (!f.Modal || !f.Visible || seen.Contains(f)) continue;
 					seen.Add(f);
-					if (queue.Count == 1) timer.Stop();
-					queue.Dequeue()(f);
+					Action<Form> answer = queue.Dequeue();
+					if (queue.Count == 0) timer.Stop();
+					// run outside the tick, so the timer goes on to answer the forms this one opens
+					f.BeginInvoke(new Action(() => answer(f)));
 					return;
 				}
 			};
@@ -160,7 +163,9 @@ namespace Y2.Tests
 			System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
 			while (!condition())
 			{
-				if (sw.Elapsed.TotalSeconds > 20) throw new TimeoutException();
+				if (sw.Elapsed.TotalSeconds > 20)
+					throw new TimeoutException("message: " + (MainForm.GetInstance() == null ? "" : App.Message(MainForm.GetInstance()))
+						+ "; requests: " + string.Join(" / ", Server.Log.ToArray()));
 				Application.DoEvents();
 				Thread.Sleep(10);
 			}

@@ -11,6 +11,7 @@ namespace Y2.Tests
 	public static class Server
 	{
 		static Process s_Process;
+		public static readonly System.Collections.Concurrent.ConcurrentQueue<string> Log = new System.Collections.Concurrent.ConcurrentQueue<string>();
 		public static readonly string Data = Path.Combine(Path.GetTempPath(), "y2-test-data");
 
 		static string Source(string name)
@@ -31,7 +32,7 @@ namespace Y2.Tests
 			info.RedirectStandardOutput = true;
 			info.RedirectStandardError = true;
 			s_Process = Process.Start(info);
-			s_Process.ErrorDataReceived += (s, e) => { };
+			s_Process.ErrorDataReceived += (s, e) => { if (e.Data != null) Log.Enqueue(e.Data); };
 			s_Process.BeginErrorReadLine();
 			string port = s_Process.StandardOutput.ReadLine();
 			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
