@@ -19,6 +19,7 @@ namespace Y2.Tests
 	public static class App
 	{
 		static readonly BlockingCollection<Action> s_Work = new BlockingCollection<Action>();
+		static Exception s_AnswerError;
 
 		static App()
 		{
@@ -38,6 +39,8 @@ namespace Y2.Tests
 				if (!done.Wait(TimeSpan.FromMinutes(2))) throw new TimeoutException("the UI thread did not finish; open forms: "
 					+ string.Join(", ", new System.Collections.ArrayList(Application.OpenForms).ToArray()) + "; requests: " + string.Join(" / ", Server.Log.ToArray()));
 			}
+			if (error == null && s_AnswerError != null) error = s_AnswerError;
+			s_AnswerError = null;
 			if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
 		}
 
@@ -102,7 +105,11 @@ namespace Y2.Tests
 					Action<Form> answer = queue.Dequeue();
 					if (queue.Count == 0) timer.Stop();
 					// run outside the tick, so the timer goes on to answer the forms this one opens
-					f.BeginInvoke(new Action(() => answer(f)));
+					f.BeginInvoke(new Action(() =>
+					{
+						try { answer(f); }
+						catch (Exception ex) { s_AnswerError = ex; f.Close(); }
+					}));
 					return;
 				}
 			};
