@@ -106,6 +106,8 @@ namespace Y2
 			textSearch.KeyDown += new KeyEventHandler(textSearch_KeyDown);
 			textSearch.KeyPress += new KeyPressEventHandler(textSearch_KeyPress);
 			textSearch.TextChanged += new EventHandler(textSearch_TextChanged);
+			textSearch.GotFocus += new EventHandler(textSearch_GotFocus);
+			textSearch.LostFocus += new EventHandler(textSearch_LostFocus);
 			this.KeyDown += new KeyEventHandler(MainForm_KeyDown);
 			this.KeyUp += new KeyEventHandler(MainForm_KeyUp);
 			// Focus arriving at these containers is passed on to the current view, so keys always

@@ -1,0 +1,167 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Lorvotor._2ch;
+using Lorvotor.Windows;
+using Xunit;
+
+namespace Y2.Tests
+{
+	public class SearchAndViewTests
+	{
+		static void BoxKey(MainForm form, string handler, Keys key)
+		{
+			typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(form, new object[] { form, new KeyEventArgs(key) });
+			App.Pump();
+		}
+
+		static string Selected(YListView list)
+		{
+			return list.SelectedItem.SubItems[list.SelectedItem.SubItems.Count - 1].Text.Trim();
+		}
+
+		[Fact]
+		public void SearchBoxSelectsMatchesMovesBetweenThemAndKeepsTheWord()
+		{
+			Server.Start();
+			App.Ui(() =>
+			{
+				MainForm form = ThreadTests.StartWithMenu();
+				form.SetView(ViewType.BoardList);
+				YListView boards = ThreadTests.List(form.BoardListView);
+				TextBoxIme box = App.Field<TextBoxIme>(form, "textSearch");
+				App.Key(form, Keys.OemQuestion);
+				Assert.True(box.Visible);
+				box.Text = "ニュース";
+				Assert.Equal("ニュース速報+", Selected(boards));
+				BoxKey(form, "textSearch_KeyDown", Keys.Down);
+				Assert.Equal("旧ニュース", Selected(boards));
+				BoxKey(form, "textSearch_KeyDown", Keys.Up);
+				Assert.Equal("ニュース速報+", Selected(boards));
+				BoxKey(form, "textSearch_KeyDown", Keys.Return);
+				BoxKey(form, "textSearch_KeyUp", Keys.Return);
+				Assert.False(box.Visible);
+				App.Key(form, Keys.F3);
+				Assert.Equal("旧ニュース", Selected(boards));
+				App.Key(form, Keys.Shift | Keys.F3);
+				Assert.Equal("ニュース速報+", Selected(boards));
+				Assert.StartsWith("ニュース | ", App.Message(form));
+
+				// in a thread, the line holding the word becomes the top line
+				ThreadTests.OpenThread(form, _2chManager.Instance.GetThreadInfo(ThreadTests.Board("ニュース", "newsplus"), "1700000000"), 4);
+				Y2chBox thread = ThreadTests.Box(form.ThreadView);
+				App.Key(form, Keys.OemQuestion);
+				box.Text = "三行目";
+				Assert.Equal(3, thread.CureResNo);
+				Assert.Contains(thread.Dat.GetShowLine(thread.TopLine), w => w.Text.Contains("三行目"));
+				App.Exit(form);
+			});
+		}
+
+		[Fact]
+		public void ViewMenuChangesFontMarginGridFullScreenAndTheViewKeysStep()
+		{
+			App.Ui(() =>
+			{
+				App.Fresh();
+				MainForm form = App.Start();
+				_2chConfig config = _2chManager.Instance.Config;
+				MenuItem font = App.Field<MenuItem>(form, "menuItemFont");
+				typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(font, new object[] { EventArgs.Empty });
+				font.MenuItems[4].PerformClick();
+				Assert.Equal(9, config.FontSize);
+				Assert.Equal(9, (int)form.ThreadView.Font.Size);
+				Assert.Equal(9, (int)ThreadTests.List(form.CategoryView).Font.Size);
+				Assert.Equal(9, (int)form.FavoriteForm.m_MainList.Font.Size);
+
+				typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(App.Field<MenuItem>(form, "menuItemView"), new object[] { EventArgs.Empty });
+				App.Click(form, "menuItemGrid");
+				Assert.True(config.GridLines);
+				App.Click(form, "menuItemMargine0");
+				Assert.Equal(0, config.Margine);
+				Assert.False(config.GridLines);
+				Assert.Equal(0, ThreadTests.List(form.CategoryView).Margine);
+				typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(App.Field<MenuItem>(form, "menuItemView"), new object[] { EventArgs.Empty });
+				App.Click(form, "menuItemGrid");
+				Assert.True(config.GridLines);
+				Assert.Equal(1, config.Margine);
+
+				config.FullScreenWithoutMenu = true;
+				// (without a window manager the X server keeps the window's size: only the menu is seen to go)
+				App.Key(form, Keys.F11);
+				Assert.Null(form.Menu);
+				App.Key(form, Keys.F1);
+				Assert.NotNull(form.Menu);
+
+				string version = null;
+				App.Answer(b => { version = App.MessageText(b); b.Close(); });
+				App.Click(form, "menuItemVersion");
+				Assert.Contains("0.96", version);
+
+				App.Key(form, Keys.F7);
+				Assert.Equal(ViewType.BoardList, form.ViewType);
+				App.Key(form, Keys.F7);
+				App.Key(form, Keys.F7);
+				App.Key(form, Keys.F7);
+				Assert.Equal(ViewType.Thread, form.ViewType);
+				App.Key(form, Keys.F6);
+				Assert.Equal(ViewType.ThreadList, form.ViewType);
+				App.Exit(form);
+			});
+		}
+
+		[Fact]
+		public void FontMenuOffersFiveSizesFromTwoBelowWithinFourToTwentyFour()
+		{
+			App.Ui(() =>
+			{
+				App.Fresh();
+				MainForm form = App.Start();
+				MenuItem font = App.Field<MenuItem>(form, "menuItemFont");
+				string[] Sizes(int size)
+				{
+					_2chManager.Instance.Config.FontSize = size;
+					typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(font, new object[] { EventArgs.Empty });
+					return font.MenuItems.Cast<MenuItem>().Select(m => m.Text.Trim() + (m.Checked ? "*" : "")).ToArray();
+				}
+				Assert.Equal(new[] { "7 pt", "8 pt", "9 pt*", "10 pt", "11 pt" }, Sizes(9));
+				Assert.Equal(new[] { "4 pt", "5 pt*", "6 pt", "7 pt", "8 pt" }, Sizes(5));
+				Assert.Equal(new[] { "20 pt", "21 pt", "22 pt", "23 pt", "24 pt" }, Sizes(26));
+				App.Exit(form);
+			});
+		}
+
+		[Fact]
+		public void ListSearchGoesBothWaysStepsOnlyForTheSameWordAndStopsAtTheEnds()
+		{
+			App.Ui(() =>
+			{
+				App.Fresh();
+				Lorvotor.Common.Util.WriteTextFile(_2chManager.Instance.Config.LogPath + "\\bbsmenu.html", _2chManager.MS932,
+					"<BR><BR><B>あ</B><BR>\n<A HREF=http://a.2ch.net/a1/>犬</A><br>\n<A HREF=http://a.2ch.net/a2/>猫</A><br>\n<A HREF=http://a.2ch.net/a3/>犬猫</A><br>\n");
+				MainForm form = App.Start();
+				BoardListView view = form.BoardListView;
+				YListView list = ThreadTests.List(view);
+				view.OnSearchItem("犬", false, true, true);
+				Assert.Equal(0, list.SelectedIndex);
+				view.OnSearchItem("犬", false, false, true);
+				Assert.Equal(2, list.SelectedIndex);
+				view.OnSearchItem("犬", false, false, true);
+				Assert.Equal(2, list.SelectedIndex);
+				view.OnSearchItem("犬", false, false, false);
+				Assert.Equal(0, list.SelectedIndex);
+				// a new word starts at the current item, which may match again
+				view.OnSearchItem("犬猫", false, false, false);
+				Assert.Equal(0, list.SelectedIndex);
+				list.SelectedIndex = 2;
+				view.OnSearchItem("猫", false, false, false);
+				Assert.Equal(2, list.SelectedIndex);
+				view.OnSearchItem("猫", false, false, false);
+				Assert.Equal(1, list.SelectedIndex);
+				App.Exit(form);
+			});
+		}
+	}
+}
