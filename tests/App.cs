@@ -39,7 +39,7 @@ namespace Y2.Tests
 				if (!done.Wait(TimeSpan.FromMinutes(2))) throw new TimeoutException("the UI thread did not finish; open forms: "
 					+ string.Join(", ", new System.Collections.ArrayList(Application.OpenForms).ToArray()) + "; requests: " + string.Join(" / ", Server.Log.ToArray()));
 			}
-			if (error == null && s_AnswerError != null) error = s_AnswerError;
+			if (s_AnswerError != null) error = error == null ? s_AnswerError : new AggregateException(s_AnswerError, error);
 			s_AnswerError = null;
 			if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
 		}

@@ -741,6 +741,8 @@ namespace Y2
 			form.Config = Config;
 
 			if (ShowDialog(form) == DialogResult.OK) {
+				// Most setters do not mark the config, so OK does, and Y2.config is written at exit.
+				Config.Updated = true;
 				ChangeFontAndMargine();
 			}
 		}

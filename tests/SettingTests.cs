@@ -1,0 +1,108 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using Lorvotor._2ch;
+using Lorvotor.Windows;
+using Xunit;
+
+namespace Y2.Tests
+{
+	public class SettingTests
+	{
+		static T Page<T>(Form f) where T : Control
+		{
+			foreach (Control c in f.Controls) if (c is T) return (T)c;
+			return null;
+		}
+
+		[Fact]
+		public void OkAppliesAndKeepsEveryPageCancelChangesNothing()
+		{
+			App.Ui(() =>
+			{
+				App.Fresh();
+				MainForm form = App.Start();
+				_2chConfig config = _2chManager.Instance.Config;
+				string oldLog = config.LogPath;
+				Directory.CreateDirectory(oldLog + "/ニュース");
+				File.WriteAllText(oldLog + "/ニュース/marker.txt", "x");
+				string newLog = Path.Combine(Path.GetTempPath(), "y2-newlog");
+				if (Directory.Exists(newLog)) Directory.Delete(newLog, true);
+				Directory.CreateDirectory(newLog);
+
+				App.Answer(f =>
+				{
+					UcSettingSystem basic = Page<UcSettingSystem>(f);
+					App.Field<YNumericBox>(basic, "numericBox2").Value = 4;
+					App.Field<FileSelectControl>(basic, "fileSelectControl1").Path = newLog;
+					CheckBox maru = App.Field<CheckBox>(basic, "checkBox7");
+					Assert.False(App.Field<TextBox>(basic, "textBox8").Enabled);
+					maru.CheckState = CheckState.Checked;
+					Assert.True(App.Field<TextBox>(basic, "textBox8").Enabled);
+					maru.CheckState = CheckState.Unchecked;
+					App.Field<MenuItem>(f, "menuItemView").PerformClick();
+					App.Field<belnoro.Windows.Uc.ColorSelectCtl>(Page<UcSettingView>(f), "colorSelectLinkColor9").Color = Color.FromArgb(200, 0, 100);
+					App.Field<MenuItem>(f, "menuItemKey").PerformClick();
+					foreach (Control c in Page<UcSettingKey>(f).Controls)
+						if (c.Name == "key" + (int)_2chFunction.Refresh) ((belnoro.Windows.Uc.KeyBindCtl)c).Key2 = Keys.F8;
+					App.Field<MenuItem>(f, "menuItemOk").PerformClick();
+				});
+				App.Click(form, "menuItemSetting");
+				Assert.Equal(4, config.HistoryMax);
+				Assert.Equal(newLog, config.LogPath);
+				Assert.True(File.Exists(newLog + "/ニュース/marker.txt"));
+				Assert.Equal(Color.FromArgb(200, 0, 100).ToArgb(), ThreadTests.Box(form.ThreadView).LinkColor.ToArgb());
+				Assert.Equal(_2chFunction.Refresh, _2chManager.Instance.KeyToFunc(Keys.F8));
+
+				// キャンセル leaves config and keys as they were; a folder that does not exist is refused
+				string refused = null;
+				App.Answer(f =>
+				{
+					App.Field<YNumericBox>(Page<UcSettingSystem>(f), "numericBox2").Value = 9;
+					App.Field<MenuItem>(f, "menuItemCancel").PerformClick();
+				});
+				App.Click(form, "menuItemSetting");
+				Assert.Equal(4, config.HistoryMax);
+				App.Answer(f =>
+				{
+					App.Field<FileSelectControl>(Page<UcSettingSystem>(f), "fileSelectControl1").Path = "/no/such/folder";
+					App.Field<MenuItem>(f, "menuItemOk").PerformClick();
+				}, box => { refused = App.MessageText(box); box.Close(); });
+				App.Click(form, "menuItemSetting");
+				Assert.Equal("フォルダ：/no/such/folder は存在しません!", refused);
+				Assert.Equal(newLog, config.LogPath);
+				App.Exit(form);
+
+				// in force after a restart
+				_2chManager next = App.NewManager();
+				Assert.Equal(4, next.Config.HistoryMax);
+				Assert.Equal(newLog, next.Config.LogPath);
+				Assert.Equal(Color.FromArgb(200, 0, 100).ToArgb(), ((Color)next.Config.LinkColor).ToArgb());
+				Assert.Equal(_2chFunction.Refresh, next.KeyToFunc(Keys.F8));
+				next.Config.LogPath = oldLog;
+				next.Dispose();
+			});
+		}
+	
+		[Fact]
+		public void SetConfigToObjectCopiesTheViewSettingsOntoWhatHasThem()
+		{
+			App.Ui(() =>
+			{
+				App.Fresh();
+				_2chConfig config = _2chManager.Instance.Config;
+				config.Margine = 3;
+				config.GridLines = true;
+				config.ForeColor = Color.FromArgb(1, 2, 3);
+				YListView list = new YListView();
+				Assert.True(config.SetConfigToObject(list));
+				Assert.Equal(3, list.Margine);
+				Assert.True(list.GridLines);
+				Assert.Equal(Color.FromArgb(1, 2, 3).ToArgb(), list.ForeColor.ToArgb());
+				Assert.False(config.SetConfigToObject(new object()));
+				list.Dispose();
+			});
+		}
+	}
+}
