@@ -46,6 +46,11 @@ namespace Y2.Tests
 				Key(List(form.CategoryView).Controls[1].Controls[0], Keys.Return);
 				Assert.Equal(ViewType.BoardList, form.ViewType);
 				Assert.Equal("ソフトウェア", List(form.BoardListView).SelectedItem.SubItems[1].Text);
+				List(form.BoardListView).FocusedIndex = List(form.BoardListView).SelectedIndex;
+				Key(List(form.BoardListView).Controls[1].Controls[0], Keys.Return);
+				Assert.Equal(ViewType.ThreadList, form.ViewType);
+				Assert.Equal("software", form.ThreadListView.BoardInfo.BoardKey);
+				Wait.Until(() => List(form.ThreadListView).Items.Count == 1);
 				App.Exit(form);
 			});
 		}

@@ -91,6 +91,7 @@ namespace Y2.Tests
 			App.Ui(() =>
 			{
 				App.Fresh();
+				Lorvotor.Common.TextMeasure.Initialize(_2chManager.Instance.Config.LogPath);
 				_2chConfig config = _2chManager.Instance.Config;
 				config.Margine = 3;
 				config.GridLines = true;
