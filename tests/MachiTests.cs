@@ -51,12 +51,7 @@ namespace Y2.Tests
 		{
 			App.Ui(() =>
 			{
-				App.Fresh();
-				TextMeasure.Initialize(_2chManager.Instance.Config.LogPath);
-				Y2chDat dat = new Y2chDat();
-				dat.Font = new Font(FontFamily.GenericSansSerif, 9);
-				dat.ClientWidth = 200;
-				dat.Info = new ThreadInfo(new BoardInfo("地域", "<A HREF=http://kanto.machi.to/tokyo/>東京</A>"), "1");
+				Y2chDat dat = ThreadRulesTests.NewDat("<A HREF=http://kanto.machi.to/tokyo/>東京</A>");
 				dat.SetDat("1<>名無し<>sage<>2023/11/15(水) 13:00:00 ID:stuv5678<> こんにちは <>東京スレ\n"
 					+ "x<>no number<><>d<> b <>\n"
 					+ "5<>太郎<><>2023/11/15(水) 13:05:00<> &gt;&gt;1 <>\n", Y2chBbsType.MachiBbs);

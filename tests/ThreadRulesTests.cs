@@ -76,17 +76,24 @@ namespace Y2.Tests
 			});
 		}
 
+		/// <summary>An empty dat of a thread on the board of that menu line, laid out as the thread view does.</summary>
+		internal static Y2chDat NewDat(string boardLine)
+		{
+			App.Fresh();
+			TextMeasure.Initialize(_2chManager.Instance.Config.LogPath);
+			Y2chDat dat = new Y2chDat();
+			dat.Font = new Font(FontFamily.GenericSansSerif, 9);
+			dat.ClientWidth = 200;
+			dat.Info = new ThreadInfo(new BoardInfo("x", boardLine), "1");
+			return dat;
+		}
+
 		[Fact]
 		public void DatParsingReadsHeaderIdBodyLinesAnchorsAndUrls()
 		{
 			App.Ui(() =>
 			{
-				App.Fresh();
-				TextMeasure.Initialize(_2chManager.Instance.Config.LogPath);
-				Y2chDat dat = new Y2chDat();
-				dat.Font = new Font(FontFamily.GenericSansSerif, 9);
-				dat.ClientWidth = 200;
-				dat.Info = new ThreadInfo(new BoardInfo("x", "<A HREF=http://news.2ch.net/y/>y</A>"), "1");
+				Y2chDat dat = NewDat("<A HREF=http://news.2ch.net/y/>y</A>");
 				dat.SetDat("太郎<b>様</b><>sage<>2023/11/16(木) 10:00:00 ID:Ab12+/x<> 一行目 <br> &gt;&gt;1 見て http://example.com/a <>題名\n"
 					+ "名無し<><>2023/11/16(木) 10:01:00<> &gt;&gt;1-2 だよ <>\n"
 					, Y2chBbsType.Bbs2ch);
