@@ -134,7 +134,9 @@ class Handler(BaseHTTPRequestHandler):
                 last = category
             out.append("<A HREF=%s>%s</A><br>" % (url, name))
         out.append("</BODY></HTML>")
-        self.answer(200, ("\n".join(out) + "\n").encode(SJIS), [("Content-Type", "text/html")])
+        mtime = os.path.getmtime(os.path.join(DATA, "menu.txt"))
+        self.answer(200, ("\n".join(out) + "\n").encode(SJIS),
+                    [("Content-Type", "text/html"), ("Last-Modified", email.utils.formatdate(mtime, usegmt=True))])
 
     def board_top(self, host, board):
         new = moved_to(host, board)

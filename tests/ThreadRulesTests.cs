@@ -136,6 +136,8 @@ namespace Y2.Tests
 			BoardInfo machi = new BoardInfo("地域", "<A HREF=http://kanto.machi.to/tokyo/>東京</A>");
 			byte[] offlaw = Encoding.GetEncoding(932).GetBytes("5<>a<><>d<> x <>t\n7<>b<><>d<> y <>\n");
 			Assert.Equal(7, count.Invoke(new ThreadInfo(machi, "1"), new object[] { offlaw, 0, offlaw.Length }));
+			byte[] one = Encoding.GetEncoding(932).GetBytes("1<>a<><>d<> x <>t\n");
+			Assert.Equal(1, count.Invoke(new ThreadInfo(machi, "1"), new object[] { one, 0, one.Length }));
 		}
 
 		static List<HttpStatusCode> Fetch(string url, DateTime since, int range)

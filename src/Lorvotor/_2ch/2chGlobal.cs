@@ -558,7 +558,8 @@ namespace Lorvotor._2ch {
 				// offlaw2.cgiの場合、<機影>となっている場合があるので改行文字を数えずに
 				// 最終行の先頭にあるレス番号を読み取る
 				int index = Array.LastIndexOf<byte>(buff, 0x0a, start + count - 2);
-				if (index >= 0) {
+				// -1: a single line, which starts the buffer.
+				if (index >= -1) {
 					string str = _2chManager.MS932.GetString(buff, index + 1, start + count - (index + 1));
 					string ret_str = StrUtil.GetToKeyword(str, 0, "<>", ref index).Trim();
 					if (StrUtil.IsDigit(ret_str)) {
