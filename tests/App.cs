@@ -130,6 +130,20 @@ namespace Y2.Tests
 			Pump();
 		}
 
+		/// <summary>A menu opened, as its Popup handlers see it.</summary>
+		public static void Popup(MenuItem menu)
+		{
+			typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { EventArgs.Empty });
+		}
+
+		/// <summary>A key pressed in a list view (its inner list raises the key events).</summary>
+		public static void ListKey(Lorvotor.Windows.YListView list, Keys key)
+		{
+			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(list.Controls[1].Controls[0], new object[] { new KeyEventArgs(key) });
+			Pump();
+		}
+
 		/// <summary>The message bar's text.</summary>
 		public static string Message(MainForm form)
 		{

@@ -56,8 +56,7 @@ namespace Y2.Tests
 				// a result opens and reads as a thread
 				list.SelectedIndex = 0;
 				list.FocusedIndex = 0;
-				typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-					.Invoke(list.Controls[1].Controls[0], new object[] { new KeyEventArgs(Keys.Return) });
+				App.ListKey(list, Keys.Return);
 				Wait.Until(() => form.ThreadView.Info != null && ThreadTests.Box(form.ThreadView).Dat.MaxResNo == 4);
 				Assert.Equal("news.2ch.net", form.ThreadView.Info.BoardInfo.Host);
 				App.Exit(form);

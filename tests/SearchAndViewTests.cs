@@ -69,21 +69,21 @@ namespace Y2.Tests
 				MainForm form = App.Start();
 				_2chConfig config = _2chManager.Instance.Config;
 				MenuItem font = App.Field<MenuItem>(form, "menuItemFont");
-				typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(font, new object[] { EventArgs.Empty });
+				App.Popup(font);
 				font.MenuItems[4].PerformClick();
 				Assert.Equal(9, config.FontSize);
 				Assert.Equal(9, (int)form.ThreadView.Font.Size);
 				Assert.Equal(9, (int)ThreadTests.List(form.CategoryView).Font.Size);
 				Assert.Equal(9, (int)form.FavoriteForm.m_MainList.Font.Size);
 
-				typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(App.Field<MenuItem>(form, "menuItemView"), new object[] { EventArgs.Empty });
+				App.Popup(App.Field<MenuItem>(form, "menuItemView"));
 				App.Click(form, "menuItemGrid");
 				Assert.True(config.GridLines);
 				App.Click(form, "menuItemMargine0");
 				Assert.Equal(0, config.Margine);
 				Assert.False(config.GridLines);
 				Assert.Equal(0, ThreadTests.List(form.CategoryView).Margine);
-				typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(App.Field<MenuItem>(form, "menuItemView"), new object[] { EventArgs.Empty });
+				App.Popup(App.Field<MenuItem>(form, "menuItemView"));
 				App.Click(form, "menuItemGrid");
 				Assert.True(config.GridLines);
 				Assert.Equal(1, config.Margine);
@@ -123,7 +123,7 @@ namespace Y2.Tests
 				string[] Sizes(int size)
 				{
 					_2chManager.Instance.Config.FontSize = size;
-					typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(font, new object[] { EventArgs.Empty });
+					App.Popup(font);
 					return font.MenuItems.Cast<MenuItem>().Select(m => m.Text.Trim() + (m.Checked ? "*" : "")).ToArray();
 				}
 				Assert.Equal(new[] { "7 pt", "8 pt", "9 pt*", "10 pt", "11 pt" }, Sizes(9));

@@ -21,12 +21,6 @@ namespace Y2.Tests
 			throw new Exception("no menu item " + text);
 		}
 
-		static void Popup(MenuItem m)
-		{
-			typeof(MenuItem).GetMethod("OnPopup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-				.Invoke(m, new object[] { EventArgs.Empty });
-		}
-
 		[Fact]
 		public void ThreadListIsCachedRefreshedSortedFilteredAndFollowsAMovedBoard()
 		{
@@ -52,22 +46,22 @@ namespace Y2.Tests
 				// 履歴/設定 stands where 設定 was: history, sort, shown columns, view mode
 				MenuItem root = App.Field<MainMenu>(form, "m_MenuMain").MenuItems[0];
 				Assert.Equal("履歴/設定", root.Text);
-				Popup(root);
+				App.Popup(root);
 				Item(root, "ＰＣ等 ソフトウェア").PerformClick();
 				App.Pump();
 				Assert.Equal("software", view.BoardInfo.BoardKey);
-				Popup(root);
+				App.Popup(root);
 				Item(root, "ニュース ニュース速報+").PerformClick();
 				App.Pump();
 				Assert.Equal(3, list.Items.Count);
-				Popup(root);
+				App.Popup(root);
 				MenuItem settings = Item(root, "表示設定");
 				Item(Item(settings, "ソート"), "ﾚｽ").PerformClick();
 				Assert.Equal(new[] { "【速報】テストのスレ", "おすすめソフトを語るスレ", "雑談スレ その２" }, Titles(list));
 				Item(Item(settings, "ソート"), "新").PerformClick();
 				Item(Item(settings, "ソート"), "ﾀｲﾄﾙ").PerformClick();
 				Assert.Equal(Titles(list).OrderBy(t => t, StringComparer.CurrentCulture).ToArray(), Titles(list));
-				Popup(root);
+				App.Popup(root);
 				Item(Item(Item(root, "表示設定"), "表示項目選択"), "ﾚｽ").PerformClick();
 				Assert.Equal(0, list.Columns[(int)ThreadListColumn.ResNum].Width);
 				Item(Item(Item(root, "表示設定"), "表示項目選択"), "ﾚｽ").PerformClick();

@@ -90,7 +90,7 @@ namespace Y2.Tests
 
 				// the 履歴 menu reopens the first thread from its saved .dat, at the last position
 				MenuItem history = App.Field<MainMenu>(form, "m_MenuMain").MenuItems[0];
-				typeof(MenuItem).GetMethod("OnPopup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(history, new object[] { EventArgs.Empty });
+				App.Popup(history);
 				foreach (MenuItem m in history.MenuItems) if (m.Text == "【速報】テストのスレ") m.PerformClick();
 				App.Pump();
 				Assert.Equal("1700000000", view.Info.ThreadKey);
