@@ -35,18 +35,29 @@ namespace Y2.Tests
 				{
 					UcSettingSystem basic = Page<UcSettingSystem>(f);
 					App.Field<YNumericBox>(basic, "numericBox2").Value = 4;
-					App.Field<FileSelectControl>(basic, "fileSelectControl1").Path = newLog;
+					// the folder button opens the Windows Forms folder dialog (cancelled below)
+					FileSelectControl folder = App.Field<FileSelectControl>(basic, "fileSelectControl1");
+					Control button = App.Field<Control>(folder, "button1");
+					typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
+					Assert.Equal(oldLog, folder.Path);
+					folder.Path = newLog;
 					CheckBox maru = App.Field<CheckBox>(basic, "checkBox7");
 					Assert.False(App.Field<TextBox>(basic, "textBox8").Enabled);
 					maru.CheckState = CheckState.Checked;
 					Assert.True(App.Field<TextBox>(basic, "textBox8").Enabled);
 					maru.CheckState = CheckState.Unchecked;
 					App.Field<MenuItem>(f, "menuItemView").PerformClick();
-					App.Field<belnoro.Windows.Uc.ColorSelectCtl>(Page<UcSettingView>(f), "colorSelectLinkColor9").Color = Color.FromArgb(200, 0, 100);
+					// the colour button opens ColorSelectForm (answered below)
+					Control link = App.Field<belnoro.Windows.Uc.ColorSelectCtl>(Page<UcSettingView>(f), "colorSelectLinkColor9");
+					typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(link, new object[] { EventArgs.Empty });
 					App.Field<MenuItem>(f, "menuItemKey").PerformClick();
 					foreach (Control c in Page<UcSettingKey>(f).Controls)
 						if (c.Name == "key" + (int)_2chFunction.Refresh) ((belnoro.Windows.Uc.KeyBindCtl)c).Key2 = Keys.F8;
 					App.Field<MenuItem>(f, "menuItemOk").PerformClick();
+				}, dialog => dialog.DialogResult = DialogResult.Cancel, colors =>
+				{
+					((belnoro.Windows.Uc.ColorSelectForm)colors).Color = Color.FromArgb(200, 0, 100);
+					App.Field<MenuItem>(colors, "menuItemOk").PerformClick();
 				});
 				App.Click(form, "menuItemSetting");
 				Assert.Equal(4, config.HistoryMax);
