@@ -207,6 +207,8 @@ class Handler(BaseHTTPRequestHandler):
             u = urllib.parse.urlsplit(url)
             board = u.path.strip("/")
             host = moved_to(u.hostname, board) or u.hostname
+            if host.endswith("machi.to"):
+                continue  # the 2ch search holds 2ch boards only
             for key, title, n, mtime in threads(host, board):
                 if word and word in title:
                     found.append((host, board, key, title, n, mtime))
@@ -216,10 +218,7 @@ class Handler(BaseHTTPRequestHandler):
                    reverse=q.get("SCEND", ["A"])[0] != "A")
         out = ["<html><head><title>2ch検索</title></head><body><dl>"]
         for host, board, key, title, n, _ in found:
-            if host.endswith("machi.to"):
-                link = "http://%s/bbs/read.pl?BBS=%s&KEY=%s" % (host, board, key)
-            else:
-                link = "http://%s/test/read.cgi/%s/%s/" % (host, board, key)
+            link = "http://%s/test/read.cgi/%s/%s/" % (host, board, key)
             out.append('<dt><a href="%s">%s</a> (%d)' % (link, title, n))
         out.append("</dl></body></html>")
         self.answer(200, ("\n".join(out) + "\n").encode("euc_jp", "replace"), [("Content-Type", "text/html")])

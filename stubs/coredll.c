@@ -145,11 +145,10 @@ static void frame(void *g, int color, int x, int y, int w, int h)
 }
 
 /* DrawText: the string laid out in the rectangle by the DT_ flags, clipped to it. The
-   background of the text itself is filled with the back colour, as an opaque DC does. */
+   rectangle is filled with the back colour first, as an opaque DC does. */
 static void draw_text(void *g, void *font, const WCHAR *s, int n, const RECT *r, unsigned flags, int fore, int back)
 {
 	RectF layout = { (float)r->left, (float)r->top, (float)(r->right - r->left), (float)(r->bottom - r->top) };
-	RectF box = { 0, 0, 0, 0 };
 	void *f, *brush = NULL;
 	if (font == NULL || n <= 0 || layout.Width <= 0 || layout.Height <= 0)
 		return;
@@ -161,10 +160,8 @@ static void draw_text(void *g, void *font, const WCHAR *s, int n, const RECT *r,
 	if (flags & DT_END_ELLIPSIS)
 		GdipSetStringFormatTrimming(f, 3 /* EllipsisCharacter */);
 	GdipSetClipRectI(g, r->left, r->top, r->right - r->left, r->bottom - r->top, 0);
-	if (back >= 0) {
-		GdipMeasureString(g, s, n, font, &layout, f, &box, NULL, NULL);
-		fill(g, back, (int)box.X, (int)box.Y, (int)(box.Width + 0.5f), (int)(box.Height + 0.5f));
-	}
+	if (back >= 0)
+		fill(g, back, r->left, r->top, r->right - r->left, r->bottom - r->top);
 	GdipCreateSolidFill(argb(fore), &brush);
 	GdipDrawString(g, s, n, font, &layout, f, brush);
 	GdipDeleteBrush(brush);

@@ -36,7 +36,10 @@ namespace Y2.Tests
 			s_Process.BeginErrorReadLine();
 			string port = s_Process.StandardOutput.ReadLine();
 			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
-			AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { s_Process.Kill(); } catch { } };
+			// the runner unloads the test domain before the process ends
+			EventHandler stop = (s, e) => { try { s_Process.Kill(); } catch { } };
+			AppDomain.CurrentDomain.ProcessExit += stop;
+			AppDomain.CurrentDomain.DomainUnload += stop;
 		}
 
 		static void Copy(string from, string to)

@@ -52,13 +52,14 @@ namespace Y2.Tests
 				Assert.Equal(box.DisplayLines - 1, box.TopLine);
 				App.Key(form, Keys.PageUp);
 				Assert.True(box.TopLine == 0, "PageUp " + box.TopLine);
-				// Down and Up move the selection over the links (post numbers, IDs) in view
-				App.Key(form, Keys.Down);
+				// Up and Down move the selection over the links (post numbers, IDs) in view
+				App.Key(form, Keys.Up);
 				Y2chWord word = box.SelectedInfo.Word;
 				App.Key(form, Keys.Down);
 				Assert.NotSame(word, box.SelectedInfo.Word);
 				App.Key(form, Keys.Up);
 				Assert.Same(word, box.SelectedInfo.Word);
+				Assert.Equal(0, box.TopLine);
 				App.Exit(form);
 			});
 		}
