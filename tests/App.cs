@@ -23,6 +23,7 @@ namespace Y2.Tests
 
 		static App()
 		{
+			Application.AddMessageFilter(new KeyPreprocessing());
 			Thread t = new Thread(() => { foreach (Action a in s_Work.GetConsumingEnumerable()) a(); });
 			t.IsBackground = true;
 			t.SetApartmentState(ApartmentState.STA);
@@ -122,11 +123,28 @@ namespace Y2.Tests
 			return Field<string>(box, "msgbox_text");
 		}
 
-		/// <summary>A key pressed on the main window (bound keys act through key.ini).</summary>
+		/// <summary>
+		/// A key pressed on the keyboard (xdotool), reaching the focused control of the main window
+		/// as a user's key does; bound keys act through key.ini.
+		/// </summary>
 		public static void Key(MainForm form, Keys key)
 		{
-			typeof(MainForm).GetMethod("MainForm_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(form, new object[] { form, new KeyEventArgs(key) });
+			string name;
+			switch (key & Keys.KeyCode)
+			{
+				case Keys.Return: name = "Return"; break;
+				case Keys.PageUp: name = "Prior"; break;
+				case Keys.PageDown: name = "Next"; break;
+				case Keys.Back: name = "BackSpace"; break;
+				case Keys.OemPeriod: name = "period"; break;
+				case Keys.Oemcomma: name = "comma"; break;
+				case Keys.OemOpenBrackets: name = "bracketleft"; break;
+				case Keys.OemCloseBrackets: name = "bracketright"; break;
+				case Keys.OemQuestion: name = "slash"; break;
+				default: name = (key & Keys.KeyCode).ToString(); break;
+			}
+			System.Diagnostics.Process.Start("xdotool", "key " + ((key & Keys.Shift) != 0 ? "shift+" : "") + name).WaitForExit();
+			for (int i = 0; i < 10; i++) { Application.DoEvents(); Thread.Sleep(10); }
 			Pump();
 		}
 
@@ -136,18 +154,31 @@ namespace Y2.Tests
 			typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { EventArgs.Empty });
 		}
 
-		/// <summary>A key pressed in a list view (its inner list raises the key events).</summary>
+		/// <summary>A key pressed in a list view, which takes the focus first.</summary>
 		public static void ListKey(Lorvotor.Windows.YListView list, Keys key)
 		{
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(list.Controls[1].Controls[0], new object[] { new KeyEventArgs(key) });
-			Pump();
+			list.Focus();
+			Key((MainForm)list.FindForm(), key);
 		}
 
 		/// <summary>The message bar's text.</summary>
 		public static string Message(MainForm form)
 		{
 			return Field<Lorvotor.Windows.YLabel>(form, "textBoxMessage").Text;
+		}
+
+		/// <summary>
+		/// What Application.Run does with a key before it dispatches it (ProcessCmdKey, and the
+		/// dialog keys: arrows and Tab move the focus unless the control claims them), which
+		/// Mono's DoEvents leaves out.
+		/// </summary>
+		class KeyPreprocessing : IMessageFilter
+		{
+			public bool PreFilterMessage(ref Message m)
+			{
+				Control c = m.Msg >= 0x100 && m.Msg <= 0x106 && m.Msg != 0x103 ? Control.FromHandle(m.HWnd) : null;
+				return c != null && c.PreProcessControlMessage(ref m) == PreProcessControlState.MessageProcessed;
+			}
 		}
 
 		public static void Pump()

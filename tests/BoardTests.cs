@@ -28,8 +28,7 @@ namespace Y2.Tests
 				Assert.Equal(5, ThreadTests.List(form.BoardListView).Items.Count);
 
 				// Enter on a category opens the board list at it, Enter on a board its threads
-				ThreadTests.List(form.CategoryView).SelectedIndex = 1;
-				ThreadTests.List(form.CategoryView).FocusedIndex = 1;
+				App.ListKey(ThreadTests.List(form.CategoryView), Keys.Down);
 				App.ListKey(ThreadTests.List(form.CategoryView), Keys.Return);
 				Assert.Equal(ViewType.BoardList, form.ViewType);
 				Assert.Equal("ソフトウェア", ThreadTests.List(form.BoardListView).SelectedItem.SubItems[1].Text);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Lorvotor._2ch;
 using Lorvotor.Windows;
@@ -10,13 +9,6 @@ namespace Y2.Tests
 {
 	public class SearchAndViewTests
 	{
-		static void BoxKey(MainForm form, string handler, Keys key)
-		{
-			typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(form, new object[] { form, new KeyEventArgs(key) });
-			App.Pump();
-		}
-
 		static string Selected(YListView list)
 		{
 			return list.SelectedItem.SubItems[list.SelectedItem.SubItems.Count - 1].Text.Trim();
@@ -34,14 +26,15 @@ namespace Y2.Tests
 				TextBoxIme box = App.Field<TextBoxIme>(form, "textSearch");
 				App.Key(form, Keys.OemQuestion);
 				Assert.True(box.Visible);
+				// the box shows in the message bar, where its window lies on the screen
+				Assert.True(box.Parent.RectangleToScreen(box.Parent.ClientRectangle).Contains(box.PointToScreen(System.Drawing.Point.Empty)));
 				box.Text = "ニュース";
 				Assert.Equal("ニュース速報+", Selected(boards));
-				BoxKey(form, "textSearch_KeyDown", Keys.Down);
+				App.Key(form, Keys.Down);
 				Assert.Equal("旧ニュース", Selected(boards));
-				BoxKey(form, "textSearch_KeyDown", Keys.Up);
+				App.Key(form, Keys.Up);
 				Assert.Equal("ニュース速報+", Selected(boards));
-				BoxKey(form, "textSearch_KeyDown", Keys.Return);
-				BoxKey(form, "textSearch_KeyUp", Keys.Return);
+				App.Key(form, Keys.Return);
 				Assert.False(box.Visible);
 				App.Key(form, Keys.F3);
 				Assert.Equal("旧ニュース", Selected(boards));

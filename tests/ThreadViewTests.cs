@@ -9,13 +9,6 @@ namespace Y2.Tests
 {
 	public class ThreadViewTests
 	{
-		static void Enter(ThreadView view)
-		{
-			typeof(ThreadView).GetMethod("m_TextBox_KeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-				.Invoke(view, new object[] { view, new KeyEventArgs(Keys.Return) });
-			App.Pump();
-		}
-
 		/// <summary>Moves the selection down until it stands on a word of that type and text.</summary>
 		static void SelectWord(MainForm form, Y2chBox box, Y2WordType type, string text, int up = 40)
 		{
@@ -45,7 +38,7 @@ namespace Y2.Tests
 
 				// an anchor jumps to its post and AnchorBack returns
 				SelectWord(form, box, Y2WordType.Anchor, ">>2");
-				Enter(view);
+				App.Key(form, Keys.Return);
 				Assert.Equal(2, box.CureResNo);
 				App.Key(form, Keys.Back);
 				Assert.Equal(3, box.CureResNo);
@@ -57,14 +50,14 @@ namespace Y2.Tests
 				string title = null;
 				App.Answer(menu => { title = menu.Text; Field<ListBox>(menu).SelectedIndex = 2; menu.DialogResult = DialogResult.OK; },
 					replies => { Assert.Equal("1へのﾚｽ", replies.Text); replies.Close(); });
-				Enter(view);
+				App.Key(form, Keys.Return);
 				Assert.Equal("1を", title);
 
 				// an ID offers that ID's posts
 				SelectWord(form, box, Y2WordType.Id, "abcd1234");
 				App.Answer(menu => { Field<ListBox>(menu).SelectedIndex = 0; menu.DialogResult = DialogResult.OK; },
 					posts => { Assert.Equal("ID:abcd1234のﾚｽ", posts.Text); Assert.Equal(2, ThreadTests.Box2(posts).Dat.ResNum); posts.Close(); });
-				Enter(view);
+				App.Key(form, Keys.Return);
 
 				// コピー copies the current post as a quote
 				box.JumpRes(3);
@@ -85,7 +78,7 @@ namespace Y2.Tests
 				SelectWord(form, box, Y2WordType.Url, "read.cgi/software", 0);
 				int left = info.CurNo;
 				Assert.Equal(4, left);
-				Enter(view);
+				App.Key(form, Keys.Return);
 				Wait.Until(() => view.Info.ThreadKey == "1700000200" && box.Dat.MaxResNo == 3 && !view.Info.Downloading);
 
 				// the 履歴 menu reopens the first thread from its saved .dat, at the last position

@@ -108,14 +108,16 @@ namespace Lorvotor.Common
         /// <summary>
         /// True when the control's input context holds an unconverted composition string. A null
         /// buffer with length 0 makes ImmGetCompositionString return the size it needs, so a
-        /// positive length means composition is in progress. A control with no context counts as no
-        /// input. The context is released before returning.
+        /// positive length means composition is in progress. A control with no context, or with no
+        /// window yet (asking would create it before its parent's), counts as no input. The context
+        /// is released before returning.
         /// </summary>
         public static bool IsImeInput(Control c)
         {
             IntPtr hImc = IntPtr.Zero;
             int cmpLen = 0;
 
+            if (!c.IsHandleCreated) return false;
             hImc = ImmGetContext(c.Handle);
             if (hImc != IntPtr.Zero)
             {

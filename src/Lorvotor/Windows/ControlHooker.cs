@@ -36,7 +36,7 @@ namespace Lorvotor.Windows
             m_WndProc = proc;
             m_WndProcPtr = Marshal.GetFunctionPointerForDelegate(m_WndProc);
 
-            if (c.Handle != System.IntPtr.Zero)
+            if (c.IsHandleCreated)
             {
                 m_TargetHandle = m_Target.Handle;
                 m_OldWndProc = Win32.SetWindowLong(m_TargetHandle, Win32.GWLP_WNDPROC, m_WndProcPtr);

@@ -356,6 +356,15 @@ namespace Lorvotor.Windows
 			// None //
 		}
 
+		/// <summary>
+		/// The arrow keys move through the links and posts, so they reach the key handlers instead
+		/// of moving the focus.
+		/// </summary>
+		protected override bool IsInputKey(Keys keyData)
+		{
+			return keyData == Keys.Up || keyData == Keys.Down || keyData == Keys.Left || keyData == Keys.Right || base.IsInputKey(keyData);
+		}
+
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			if(!Focused) Focus();

@@ -793,6 +793,14 @@ namespace Lorvotor.Windows
             base.OnMouseDown(e);
         }
 
+        /// <summary>
+        /// The arrow keys move the selection, so they reach OnKeyDown instead of moving the focus.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return keyData == Keys.Up || keyData == Keys.Down || keyData == Keys.Left || keyData == Keys.Right || base.IsInputKey(keyData);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             Keys keyCode = e.KeyCode;
