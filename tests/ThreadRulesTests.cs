@@ -28,6 +28,7 @@ namespace Y2.Tests
 		{
 			Server.Start();
 			System.IO.File.WriteAllText(System.IO.Path.Combine(Server.Data, "news.2ch.net/newsplus/dat/1700000900.dat"), Dat(250), Encoding.GetEncoding(932));
+			System.IO.File.WriteAllText(System.IO.Path.Combine(Server.Data, "news.2ch.net/newsplus/dat/1700000901.dat"), Dat(120), Encoding.GetEncoding(932));
 			App.Ui(() =>
 			{
 				MainForm form = ThreadTests.StartWithMenu();
@@ -59,6 +60,10 @@ namespace Y2.Tests
 				Assert.NotSame(word, box.SelectedInfo.Word);
 				App.Key(form, Keys.Up);
 				Assert.Same(word, box.SelectedInfo.Word);
+				Assert.Equal(0, box.TopLine);
+				// read to its end, then a thread never opened opens at post 1
+				App.Key(form, Keys.End);
+				ThreadTests.OpenThread(form, _2chManager.Instance.GetThreadInfo(ThreadTests.Board("ニュース", "newsplus"), "1700000901"), 120);
 				Assert.Equal(0, box.TopLine);
 				App.Exit(form);
 			});

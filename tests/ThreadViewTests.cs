@@ -95,6 +95,10 @@ namespace Y2.Tests
 				Assert.False(File.Exists(info.FilePath));
 				Assert.Null(view.Info);
 				App.Exit(form);
+				// and the next start downloads the whole thread again
+				form = App.Start();
+				ThreadTests.OpenThread(form, _2chManager.Instance.GetThreadInfo(ThreadTests.Board("ニュース", "newsplus"), "1700000000"), 4);
+				App.Exit(form);
 			});
 		}
 

@@ -49,6 +49,17 @@ namespace Y2.Tests
 						TextBoxIme res = App.Field<TextBoxIme>(f, "textBoxRes");
 						App.Field<MenuItem>(f, "menuItemDeleteAll").PerformClick();
 						Assert.Equal("", res.Text);
+						// with nothing copied 操作 opens with 貼り付け disabled; copied text enables it
+						MenuItem operate = App.Field<MenuItem>(f, "menuItemOperate"), paste = App.Field<MenuItem>(f, "menuItemPaste");
+						Clipboard.Clear();
+						App.Popup(operate);
+						Assert.False(paste.Enabled);
+						Clipboard.SetText("paste");
+						App.Popup(operate);
+						Assert.True(paste.Enabled);
+						res.Focus();
+						paste.PerformClick();
+						Assert.Equal("paste", res.Text);
 						res.Text = "書き込みテスト\r\n二行目 <b>";
 						App.Field<MenuItem>(f, "menuItemSage").PerformClick();
 					}),

@@ -188,8 +188,8 @@ namespace Y2
 			menuItemSage.Enabled = !textBoxMail.Text.Equals("sage");
 
 			IDataObject data = Clipboard.GetDataObject();
-			// GetData returns null when the clipboard holds no text, which disables Paste.
-			string str = (string)data.GetData(typeof(string));
+			// An empty clipboard (no data object) or one that holds no text disables Paste.
+			string str = data == null ? null : (string)data.GetData(typeof(string));
 
 			TextBoxIme tb = FocusedTextBox;
 			string selStr = "";
@@ -232,7 +232,7 @@ namespace Y2
 			if(tb == null) return;
 
 			IDataObject data = Clipboard.GetDataObject();
-			string _str = (string)data.GetData(typeof(string));
+			string _str = data == null ? null : (string)data.GetData(typeof(string));
 			if(_str == null) return;
 
 			string _pre = tb.Text.Substring(0, tb.SelectionStart);

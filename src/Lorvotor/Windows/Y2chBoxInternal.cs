@@ -188,12 +188,13 @@ namespace Lorvotor.Windows
 				m_Parent.m_VScrollBar.Enabled = false;
 				return;
 			}
+			// The range is written inside the guard too: a value it clamps must not move the view.
+			m_fDisableScroll = true;
 			m_Parent.m_VScrollBar.Enabled = true;
 			m_Parent.m_VScrollBar.SmallChange = 1;
 			m_Parent.m_VScrollBar.LargeChange = dl;
 			m_Parent.m_VScrollBar.Minimum = dl - 1;
 			m_Parent.m_VScrollBar.Maximum = dat.ShowLineCount - 1 + dl - 1;
-			m_fDisableScroll = true;
 			m_Parent.m_VScrollBar.Value = (this.TopShowLine < dl) ? dl - 1 : this.TopShowLine + dl - 1;
 			m_fDisableScroll = false;
 		}

@@ -677,7 +677,9 @@ namespace Lorvotor._2ch {
 			CurNo = 0;
 			ResNum = 0;
 			YetNum = 0;
-			Save();
+			// Written even with no bytes left (Save skips that), so the next start does not read
+			// back the old Range and LastModified.
+			Util.SerializeObject<ThreadInfo>(XmlPath, this);
 		}
 
 		public ThreadInfo SearchNextThread() {
