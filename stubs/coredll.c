@@ -56,6 +56,11 @@ void cairo_set_source_surface(void *cr, void *surface, double x, double y);
 void cairo_set_operator(void *cr, int op);
 void cairo_rectangle(void *cr, double x, double y, double w, double h);
 void cairo_fill(void *cr);
+int cairo_surface_get_type(void *surface);
+void *cairo_xlib_surface_get_display(void *surface);
+
+/* Xlib */
+int XFlush(void *display);
 
 #define DT_CENTER 0x1
 #define DT_RIGHT 0x2
@@ -168,6 +173,17 @@ static void draw_text(void *g, void *font, const WCHAR *s, int n, const RECT *r,
 	GdipDeleteStringFormat(f);
 }
 
+/* GDI draws at once: the drawing is sent to the X server now, not when the program next reads
+   its events (it may be sleeping, as the favourites round does between its texts). */
+static void drawn(void *g)
+{
+	void *target = cairo_get_target(((void **)g)[1]);	/* see BitBlt */
+	void *display = cairo_surface_get_type(target) == 3 /* XLIB */ ? cairo_xlib_surface_get_display(target) : NULL;
+	GdipDeleteGraphics(g);
+	if (display != NULL)
+		XFlush(display);
+}
+
 static float measure(void *g, void *font, const WCHAR *s, int n)
 {
 	RectF layout = { 0, 0, 100000.0f, 100000.0f }, box = { 0, 0, 0, 0 };
@@ -262,7 +278,7 @@ int FillRect(void *hdc, const RECT *r, void *hbrush)
 	if (o == NULL || GdipCreateFromHDC(hdc, &g) != 0)
 		return 0;
 	fill(g, o->color, r->left, r->top, r->right - r->left, r->bottom - r->top);
-	GdipDeleteGraphics(g);
+	drawn(g);
 	return 1;
 }
 
@@ -273,7 +289,7 @@ int DrawTextW(void *hdc, const WCHAR *s, int n, RECT *r, unsigned flags)
 	if (GdipCreateFromHDC(hdc, &g) != 0)
 		return 0;
 	draw_text(g, dc->font, s, wlen(s, n), r, flags, dc->text, dc->back);
-	GdipDeleteGraphics(g);
+	drawn(g);
 	return r->bottom - r->top;
 }
 
@@ -295,7 +311,7 @@ int ExtTextOutW(void *hdc, int x, int y, unsigned options, const RECT *r, const 
 		GdipDeleteBrush(brush);
 		GdipDeleteStringFormat(f);
 	}
-	GdipDeleteGraphics(g);
+	drawn(g);
 	return 1;
 }
 
@@ -452,7 +468,7 @@ int RenderCmd(void *hdc, int count, DrawInfo *list)
 			break;
 		}
 	}
-	GdipDeleteGraphics(g);
+	drawn(g);
 	return count;
 }
 

@@ -27,6 +27,7 @@ namespace Y2.Tests
 				Assert.Contains("もう登録済", App.Message(form));
 				ThreadInfo info = _2chManager.Instance.GetThreadInfo(ThreadTests.Board("ニュース", "newsplus"), "1700000100");
 				ThreadTests.OpenThread(form, info, 2);
+				App.Key(form, Keys.End);
 				App.Click(form, "menuItemFavoriteAdd");
 				Assert.Equal(new[] { "1|板|ニュース速報+ [ニュース]", "2|ｽﾚ|雑談スレ その２ |" }, Rows(form.FavoriteForm));
 
@@ -45,8 +46,8 @@ namespace Y2.Tests
 					App.Field<MenuItem>(fav, "menuItemBack").PerformClick();
 				});
 				App.Key(form, Keys.F12);
-				Assert.Equal("2|ｽﾚ|雑談スレ その２ |" + info.RemainText, afterRound[1]);
-				Assert.NotEqual("", info.RemainText);
+				// the favourite is the thread the view read to its end, so the new post is unread
+				Assert.Equal("2|ｽﾚ|雑談スレ その２ |1", afterRound[1]);
 				Assert.Equal(3, ThreadTests.Box(form.ThreadView).Dat.MaxResNo);
 				Assert.Equal(new[] { "1|ｽﾚ|雑談スレ その２ |" + info.RemainText, "2|板|ニュース速報+ [ニュース]" }, afterUp);
 				App.Exit(form);
@@ -76,6 +77,19 @@ namespace Y2.Tests
 				App.Exit(form);
 				form = App.Start();
 				Assert.Single(form.FavoriteForm.m_MainList.Items);
+
+				// 操作→戻る closes the list when the last entry is removed
+				App.Answer(f =>
+				{
+					FavoriteListForm fav = (FavoriteListForm)f;
+					fav.m_MainList.SelectedIndex = 0;
+					App.Field<MenuItem>(fav, "menuItemRemove").PerformClick();
+					App.Popup(App.Field<MenuItem>(fav, "menuItemOperate"));
+					Assert.True(App.Field<MenuItem>(fav, "menuItemBack2").Enabled);
+					App.Field<MenuItem>(fav, "menuItemBack2").PerformClick();
+				}, box => box.DialogResult = DialogResult.OK);
+				App.Click(form, "menuItemFavoriteList");
+				Assert.Empty(form.FavoriteForm.m_MainList.Items);
 				App.Exit(form);
 			});
 		}

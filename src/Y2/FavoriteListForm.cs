@@ -558,7 +558,7 @@ namespace Y2
 				item.Enabled = flgExist;
 			}
 
-			this.menuItemBack.Enabled = true;
+			this.menuItemBack2.Enabled = true;
 
 			YListViewItem listItem = this.SelectedItem;
 			if (listItem != null)

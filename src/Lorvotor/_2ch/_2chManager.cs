@@ -166,9 +166,9 @@ namespace Lorvotor._2ch {
             if (bi == null)
                 return null;
 
-            // The board part is used exactly as passed, whether it is a key or a name. The key is
-            // "category_board_threadkey".
-            string key = category + "_" + board + "_" + threadkey;
+            // The key is "category_boardkey_threadkey", as in the BoardInfo overload, whether the
+            // board is passed by its key or its name: one thread has one ThreadInfo.
+            string key = category + "_" + bi.BoardKey + "_" + threadkey;
 
             if (m_ThreadInfoCache.ContainsKey(key))
                 return m_ThreadInfoCache[key];
