@@ -65,6 +65,8 @@ namespace Y2.Tests
 		public static _2chManager NewManager()
 		{
 			typeof(_2chManager).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			// and no folder listing that ThreadInfo kept from before
+			typeof(ThreadInfo).GetField("s_ExistsFileDir", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
 			return _2chManager.Instance;
 		}
 

@@ -61,8 +61,9 @@ namespace Y2.Tests
 				App.Fresh();
 				MainForm form = App.Start();
 				_2chConfig config = _2chManager.Instance.Config;
+				// opening 設定 readies the font items, however their submenu is opened
 				MenuItem font = App.Field<MenuItem>(form, "menuItemFont");
-				App.Popup(font);
+				App.Popup(App.Field<MenuItem>(form, "menuItemSetUp"));
 				font.MenuItems[4].PerformClick();
 				Assert.Equal(9, config.FontSize);
 				Assert.Equal(9, (int)form.ThreadView.Font.Size);
@@ -82,7 +83,10 @@ namespace Y2.Tests
 				Assert.Equal(1, config.Margine);
 
 				config.FullScreenWithoutMenu = true;
-				// (without a window manager the X server keeps the window's size: only the menu is seen to go)
+				App.Key(form, Keys.F11);
+				Assert.Null(form.Menu);
+				App.Key(form, Keys.F11);
+				Assert.NotNull(form.Menu);
 				App.Key(form, Keys.F11);
 				Assert.Null(form.Menu);
 				App.Key(form, Keys.F1);

@@ -68,6 +68,8 @@ namespace Y2.Tests
 				Assert.Equal("『雑談スレ その２』に書込!", title);
 				Assert.Equal("上記全てを承諾して書き込む", confirm);
 				Assert.Equal("", App.Field<ResWriteForm>(form.ThreadView, "m_ResWriteForm").ResText);
+				// the kept write form no longer names the main form as its owner (its finalizer would reach it)
+				Assert.Null(App.Field<ResWriteForm>(form.ThreadView, "m_ResWriteForm").Owner);
 				Refresh(form, info, 3);
 				Y2chRes posted = ThreadTests.Box(form.ThreadView).Dat.GetRes(3);
 				Assert.Equal("名無しさん@お腹いっぱい。", posted.Name);

@@ -461,9 +461,12 @@ namespace Y2
 
 		public DialogResult ShowDialog(Form f)
 		{
-			// Setting the owner keeps the dialog above this form.
+			// Setting the owner keeps the dialog above this form. It is let go when the dialog
+			// closes, so a dialog that is kept, or finalized later, does not reach back to it.
 			f.Owner = this;
-			return f.ShowDialog();
+			DialogResult result = f.ShowDialog();
+			f.Owner = null;
+			return result;
 		}
 
 		//----------------------------------------------------
@@ -772,6 +775,11 @@ namespace Y2
 
 		private void menuItemSetUp_Popup(object sender, EventArgs e)
 		{
+			// A submenu opened by a click may get no Popup of its own, so the 表示 submenus are
+			// prepared here, when 設定 opens.
+			menuItemView_Popup(sender, e);
+			menuItemFont_Popup(sender, e);
+			menuItemMargine_Popup(sender, e);
 		}
 
 		private void menuItemOffline_Click(object sender, EventArgs e)
@@ -1070,6 +1078,16 @@ namespace Y2
 		{
 			menuItemGrid.Checked = (Config.GridLines);
 			menuItemFullScreen.Checked = (WindowState == FormWindowState.Maximized);
+		}
+
+		/// <summary>
+		/// The window state as this form last set it: what Form.WindowState reads back comes from
+		/// the window manager, which need not follow (a phone's windows always fill the screen).
+		/// </summary>
+		FormWindowState m_WindowState;
+		new FormWindowState WindowState {
+			get { return m_WindowState; }
+			set { m_WindowState = value; base.WindowState = value; }
 		}
 
 		private void menuItemFullScreen_Click(object sender, EventArgs e)
