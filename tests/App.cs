@@ -105,6 +105,8 @@ namespace Y2.Tests
 				{
 					if (!f.Modal || !f.Visible || seen.Contains(f)) continue;
 					seen.Add(f);
+					// a kept dialog is answered anew when it opens again
+					f.FormClosed += (o, a) => seen.Remove(f);
 					Action<Form> answer = queue.Dequeue();
 					if (queue.Count == 0) timer.Stop();
 					// run outside the tick, so the timer goes on to answer the forms this one opens

@@ -16,6 +16,12 @@ namespace Y2.Tests
 			return null;
 		}
 
+		/// <summary>A click on a button of a dialog.</summary>
+		static void Press(Control button)
+		{
+			typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
+		}
+
 		[Fact]
 		public void OkAppliesAndKeepsEveryPageCancelChangesNothing()
 		{
@@ -38,7 +44,7 @@ namespace Y2.Tests
 					// the folder button opens the Windows Forms folder dialog (cancelled below)
 					FileSelectControl folder = App.Field<FileSelectControl>(basic, "fileSelectControl1");
 					Control button = App.Field<Control>(folder, "button1");
-					typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
+					Press(button);
 					Assert.Equal(oldLog, folder.Path);
 					folder.Path = newLog;
 					CheckBox maru = App.Field<CheckBox>(basic, "checkBox7");
@@ -49,7 +55,9 @@ namespace Y2.Tests
 					App.Field<MenuItem>(f, "menuItemView").PerformClick();
 					// the colour button opens ColorSelectForm (answered below)
 					Control link = App.Field<belnoro.Windows.Uc.ColorSelectCtl>(Page<UcSettingView>(f), "colorSelectLinkColor9");
-					typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(link, new object[] { EventArgs.Empty });
+					Press(link);
+					// opened again (its window made anew), it keeps its palette
+					Press(link);
 					App.Field<MenuItem>(f, "menuItemKey").PerformClick();
 					foreach (Control c in Page<UcSettingKey>(f).Controls)
 						if (c.Name == "key" + (int)_2chFunction.Refresh) ((belnoro.Windows.Uc.KeyBindCtl)c).Key2 = Keys.F8;
@@ -58,6 +66,12 @@ namespace Y2.Tests
 				{
 					((belnoro.Windows.Uc.ColorSelectForm)colors).Color = Color.FromArgb(200, 0, 100);
 					App.Field<MenuItem>(colors, "menuItemOk").PerformClick();
+				}, again =>
+				{
+					Control red = App.Field<System.Collections.Generic.List<YButton>>(again, "m_ColorButtons")[0];
+					Press(red);
+					Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), ((belnoro.Windows.Uc.ColorSelectForm)again).Color.ToArgb());
+					App.Field<MenuItem>(again, "menuItemCancel").PerformClick();
 				});
 				App.Click(form, "menuItemSetting");
 				Assert.Equal(4, config.HistoryMax);

@@ -69,9 +69,16 @@ namespace Lorvotor.Windows
 			_Pushed = false;
 			Invalidate();
 		}
+		private bool _HandleCreated;
+		/// <summary>
+		/// The first window takes the system colours; a window made again (a dialog shown anew)
+		/// keeps the colours set since.
+		/// </summary>
 		protected override void OnHandleCreated(EventArgs e)
 		{
 			base.OnHandleCreated (e);
+			if (_HandleCreated) { return; }
+			_HandleCreated = true;
 			this.BackColor = SystemColors.Control;
 			ForeColor = SystemColors.WindowText;
 		}
