@@ -26,8 +26,8 @@ namespace Y2.Tests
 				TextBoxIme box = App.Field<TextBoxIme>(form, "textSearch");
 				App.Key(form, Keys.OemQuestion);
 				Assert.True(box.Visible);
-				// the box shows in the message bar, where its window lies on the screen
-				Assert.True(box.Parent.RectangleToScreen(box.Parent.ClientRectangle).Contains(box.PointToScreen(System.Drawing.Point.Empty)));
+				// the box shows whole in the message bar, where its window lies on the screen
+				Assert.True(box.Parent.RectangleToScreen(box.Parent.ClientRectangle).Contains(new System.Drawing.Rectangle(box.PointToScreen(System.Drawing.Point.Empty), box.Size)));
 				box.Text = "ニュース";
 				Assert.Equal("ニュース速報+", Selected(boards));
 				App.Key(form, Keys.Down);

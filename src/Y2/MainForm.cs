@@ -121,6 +121,8 @@ namespace Y2
 			textBoxMessage.Font = new Font(Config.Font.Name, Config.MessageFontSize, FontStyle.Regular);
 
 			textSearch.Dock = DockStyle.Fill;
+			// no border: the bar is one font line high, as tall as the box's text alone
+			textSearch.BorderStyle = BorderStyle.None;
 			textSearch.Visible = false;
 			textSearch.Text = Config.SearchWord;
 			textSearch.DisableUpDown = true;
