@@ -36,6 +36,7 @@ namespace Y2.Tests
 				string newLog = Path.Combine(Path.GetTempPath(), "y2-newlog");
 				if (Directory.Exists(newLog)) Directory.Delete(newLog, true);
 				Directory.CreateDirectory(newLog);
+				Form colours = null;
 
 				App.Answer(f =>
 				{
@@ -68,12 +69,15 @@ namespace Y2.Tests
 					App.Field<MenuItem>(colors, "menuItemOk").PerformClick();
 				}, again =>
 				{
+					colours = again;
 					Control red = App.Field<System.Collections.Generic.List<YButton>>(again, "m_ColorButtons")[0];
 					Press(red);
 					Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), ((belnoro.Windows.Uc.ColorSelectForm)again).Color.ToArgb());
 					App.Field<MenuItem>(again, "menuItemCancel").PerformClick();
 				});
 				App.Click(form, "menuItemSetting");
+				// the kept colour dialog lets go of the settings dialog
+				Assert.Null(colours.Owner);
 				Assert.Equal(4, config.HistoryMax);
 				Assert.Equal(newLog, config.LogPath);
 				Assert.True(File.Exists(newLog + "/ニュース/marker.txt"));

@@ -102,6 +102,8 @@ namespace Y2.Tests
 					box => { error = box.Text + ":" + App.MessageText(box); box.Close(); });
 				App.Click(form, "menuItemWrite");
 				Assert.Equal("ＥＲＲＯＲ:ＥＲＲＯＲ：本文がありません！", error);
+				// the kept write form lets go of the boxes it showed (their finalizers would reach it)
+				Assert.Empty(App.Field<ResWriteForm>(form.ThreadView, "m_ResWriteForm").OwnedForms);
 				App.Click(form, "menuItemUpdate");
 				Wait.Until(() => !info.Downloading && App.Message(form).Contains("誰も書いてない"));
 				Assert.Equal(2, ThreadTests.Box(form.ThreadView).Dat.MaxResNo);

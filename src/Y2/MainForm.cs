@@ -464,10 +464,12 @@ namespace Y2
 		public DialogResult ShowDialog(Form f)
 		{
 			// Setting the owner keeps the dialog above this form. It is let go when the dialog
-			// closes, so a dialog that is kept, or finalized later, does not reach back to it.
+			// closes, and so are the message boxes the dialog showed (they take it as their
+			// owner), so a dialog that is kept, or finalized later, reaches no other form.
 			f.Owner = this;
 			DialogResult result = f.ShowDialog();
 			f.Owner = null;
+			foreach (Form box in f.OwnedForms) box.Owner = null;
 			return result;
 		}
 

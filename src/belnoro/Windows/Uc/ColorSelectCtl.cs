@@ -30,6 +30,9 @@ namespace belnoro.Windows.Uc
 			if(s_Form.ShowDialog() == System.Windows.Forms.DialogResult.OK){
 				this.Color = s_Form.Color;
 			}
+			// The kept dialog lets go of its owner and of the message boxes it showed.
+			s_Form.Owner = null;
+			foreach (System.Windows.Forms.Form box in s_Form.OwnedForms) box.Owner = null;
 		}
 	}
 }
