@@ -121,7 +121,7 @@ namespace Y2
 			textBoxMessage.Font = new Font(Config.Font.Name, Config.MessageFontSize, FontStyle.Regular);
 
 			textSearch.Dock = DockStyle.Fill;
-			// no border: the bar is one font line high, as tall as the box's text alone
+			// borderless, the box is one font line high and fits the message bar
 			textSearch.BorderStyle = BorderStyle.None;
 			textSearch.Visible = false;
 			textSearch.Text = Config.SearchWord;
