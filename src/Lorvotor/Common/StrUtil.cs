@@ -17,8 +17,7 @@ namespace Lorvotor.Common
         //----
         static StrUtil()
         {
-            // Only these five entities are recognised. Every other entity decodes to an empty
-            // string.
+            // These five entities decode here; every other one is left to HttpUtility.HtmlDecode.
             s_HtmlDecodeTable = new Dictionary<string, string>();
             s_HtmlDecodeTable.Add("&nbsp;", " ");
             s_HtmlDecodeTable.Add("&quot;", "\"");
@@ -78,7 +77,7 @@ namespace Lorvotor.Common
         {
             // Returns null unless s[start] begins an entity of at most 10 chars, '&' through ';',
             // that is ASCII with no whitespace. A missing ';' gives end -1 and so count <= 0. A
-            // well-formed but unknown entity yields "" rather than null.
+            // well-formed but unknown entity yields itself rather than null.
             if (s[start] != '&') return null;
 
             int end = IndexOf(s, ';', start, s.Length - start);
@@ -93,18 +92,18 @@ namespace Lorvotor.Common
         //----
         public static string DecodeHtmlWord(string s)
         {
-            // Unknown entities map to "", so they are dropped from the output.
+            // Other entities, numeric ones too, decode as HTML does; an unknown one stays as it is.
             if (s_HtmlDecodeTable.ContainsKey(s))
                 return s_HtmlDecodeTable[s];
-            return "";
+            return HttpUtility.HtmlDecode(s);
         }
 
         //----
         public static string DecodeHtml(string line)
         {
-            // Each span from '&' to the next ';' is replaced as a whole, with no length check, and
-            // unknown spans vanish. A '&' with no later ';' is copied through with the rest of the
-            // line. Without any '&', the input string itself is returned.
+            // Each entity, as DecodeHtmlWord(s, start) finds it, is replaced; any other '&' is
+            // plain text. A '&' with no later ';' is copied through with the rest of the line.
+            // Without any '&', the input string itself is returned.
             StringBuilder sb = new StringBuilder();
             int last_end = 0;
             int start = IndexOf(line, '&', 0, line.Length);
@@ -119,8 +118,9 @@ namespace Lorvotor.Common
                     sb.Append(line, start, line.Length - start);
                     return sb.ToString();
                 }
-                string word = line.Substring(start, end - start + 1);
-                sb.Append(DecodeHtmlWord(word));
+                string word = DecodeHtmlWord(line, start);
+                if (word == null) { word = "&"; end = start; }
+                sb.Append(word);
                 last_end = end + 1;
                 start = IndexOf(line, '&', last_end, line.Length - last_end);
             } while (start >= 0);

@@ -52,8 +52,7 @@ namespace Lorvotor.Common
 			{
 				throw new Exception("GetMeasureを使用する前にInitializeを使用して初期化してください。");
 			}
-			// A cache that loads but does not match the font is still added before the mismatch
-			// throws.
+			// A cache that loads but does not match the font throws before it is kept.
 			if (s_MeasureList.ContainsKey(f))
 			{
 				return s_MeasureList[f];
@@ -75,11 +74,11 @@ namespace Lorvotor.Common
 			{
 				m = new TextMeasure(f);
 			}
-			s_MeasureList.Add(f, m);
 			if (f.Name != m.Font.Name || f.Size != m.Font.Size || f.Style != m.Font.Style)
 			{
 				throw new Exception("フォントキャッシュが正しくない!");
 			}
+			s_MeasureList.Add(f, m);
 			return m;
 		}
 
@@ -93,14 +92,15 @@ namespace Lorvotor.Common
 			{
 				string fn = GetFileName(m.Font);
 				m.Save(s_Path + fn);
+				m.Dispose();
 			}
 			s_MeasureList.Clear();
 		}
 
 		private static string GetFileName(Font font)
 		{
-			// The size is cut to an integer, so 9 and 9.5 point fonts share one file name.
-			return font.Name + "_" + ((int)font.Size).ToString() + "_" + ((int)font.Style).ToString() + ".tmc";
+			// The whole size is in the name, so 9 and 9.5 point fonts keep a file each.
+			return font.Name + "_" + font.Size.ToString() + "_" + ((int)font.Style).ToString() + ".tmc";
 		}
 
 		public static Dictionary<Font, TextMeasure>.ValueCollection GetMeasures()
@@ -351,7 +351,7 @@ namespace Lorvotor.Common
 		}
 
 		/// <summary>
-		/// Only the font handle is freed; the Font and the helper control are left to the caller.
+		/// The font handle and the helper control are freed; the Font is left to the caller.
 		/// </summary>
 		public void Dispose()
 		{
@@ -360,6 +360,7 @@ namespace Lorvotor.Common
 				Win32.DeleteObject(m_hFont);
 				m_hFont = (IntPtr)0;
 			}
+			m_Ctl.Dispose();
 		}
 	}
 

@@ -113,10 +113,9 @@ namespace Lorvotor.Common
 
 		public static void WriteFile(string filename, byte[] data, int length)
 		{
-			// A bare file name gives an empty directory, so callers should pass a path that has a
-			// directory part.
+			// A bare file name gives an empty directory: the current one, which is not made.
 			string dir = Path.GetDirectoryName(filename);
-			if( !Directory.Exists(dir) )
+			if( dir != "" && !Directory.Exists(dir) )
 			{
 				Directory.CreateDirectory(dir);
 			}
@@ -130,7 +129,7 @@ namespace Lorvotor.Common
 		public static void WriteTextFile(string filename, Encoding enc, string text)
 		{
 			string dir = Path.GetDirectoryName(filename);
-			if( !Directory.Exists(dir) )
+			if( dir != "" && !Directory.Exists(dir) )
 			{
 				Directory.CreateDirectory(dir);
 			}
@@ -145,7 +144,7 @@ namespace Lorvotor.Common
 		public static void SerializeObject<T>(string filename, object o)
 		{
 			string dir = Path.GetDirectoryName(filename);
-			if( !Directory.Exists(dir) )
+			if( dir != "" && !Directory.Exists(dir) )
 			{
 				Directory.CreateDirectory(dir);
 			}			
@@ -162,12 +161,15 @@ namespace Lorvotor.Common
 		/// </summary>
 		public static T DeserializeObject<T>(string filename)
 		{
-			// Errors are not caught, so a missing or malformed file throws to the caller.
+			// Errors are not caught, so a missing or malformed file throws to the caller, with the
+			// file closed.
 			XmlSerializer s = new XmlSerializer(typeof(T));
-			FileStream fs = new FileStream(filename, FileMode.Open);
-			object o = s.Deserialize(fs);
-			fs.Close();
-			return (T)o;
+			using (FileStream fs = new FileStream(filename, FileMode.Open))
+			{
+				object o = s.Deserialize(fs);
+				fs.Close();
+				return (T)o;
+			}
 		}		
 
 		/// <summary>
@@ -573,14 +575,10 @@ namespace Lorvotor.Common
 		/// <param name="time">変換するDateTime</param>
 		public static int DateTimeToUnixTime(DateTime time)
 		{
-			// Local times are shifted by a fixed nine hours before the UTC conversion.
-			if (time.Kind == DateTimeKind.Local)
-			{
-				time += new TimeSpan(9, 0, 0);
-			}
-			// 10000000 ticks of 100 ns make a second; the result is an int, so it holds dates up
-			// to 2038 only.
-			return (int)(time.ToFileTimeUtc() / 10000000 - 11644506000);
+			// A local time is converted to UTC; any other kind is taken as UTC. 10000000 ticks
+			// of 100 ns make a second, and 11644473600 seconds run from 1601 to 1970; the result
+			// is an int, so it holds dates up to 2038 only.
+			return (int)(time.ToFileTimeUtc() / 10000000 - 11644473600);
 		}
 
 		public static Control SearchFocusedControl(Control c)
@@ -606,13 +604,16 @@ namespace Lorvotor.Common
 
 		internal static bool Overlap(int from, int to, int from2, int to2)
 		{
-			// Only the ends of the second range are tested, so a second range that fully contains
-			// the first gives false.
+			// Either end of the second range lies in the first, or the second holds the first.
 			if (from2 >= from && from2 <= to)
 			{
 				return true;
 			}
 			if (to2 >= from && to2 <= to)
+			{
+				return true;
+			}
+			if (from2 <= from && to2 >= to)
 			{
 				return true;
 			}

@@ -10,7 +10,8 @@ namespace Lorvotor.Net
 		private string m_Value = "";
 		private string m_Path = "";
 		
-		private DateTime m_Expires = new DateTime(2000, 1, 1);
+		// A cookie that names no expiry lasts the session, so it never reads as expired.
+		private DateTime m_Expires = DateTime.MaxValue;
 
 		public Cookie(string name, string value, string path, DateTime expires)
 		{
@@ -106,7 +107,7 @@ namespace Lorvotor.Net
 		{
 			get
 			{
-				return ( m_Expires > DateTime.Now );
+				return ( m_Expires < DateTime.Now );
 			}
 		}
 

@@ -56,7 +56,7 @@ namespace Lorvotor.Net
 		{
 			if (m_Socket == null)
 			{
-				IPEndPoint ipe = new IPEndPoint(IPAddress.Any, 0);
+				IPEndPoint ipe = new IPEndPoint(m_IpAddress, 0);
 				m_Socket = new Socket(ipe.AddressFamily,
 							 SocketType.Stream,
 							 ProtocolType.Tcp);
@@ -70,12 +70,12 @@ namespace Lorvotor.Net
 				// before each request.
 				m_Socket.Shutdown(SocketShutdown.Both);
 				m_Socket.Close();
-				m_Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+				m_Socket = new Socket(m_IpAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 			}
 			//文字列をbyte型配列に変換送信
-			String data = "GET {0} HTTP/1.0\n"+
-				"HOST:{1}\n"+
-				"UserAgent:{2}\n"+
+			String data = "GET {0} HTTP/1.0\r\n"+
+				"HOST:{1}\r\n"+
+				"User-Agent:{2}\r\n"+
 				"{3}\r\n";
 			// exHeader is put in as-is. It must end with its own line terminator if it holds a
 			// header, because only the final blank line is added here.

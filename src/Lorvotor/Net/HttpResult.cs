@@ -38,8 +38,8 @@ namespace Lorvotor.Net
 
 
 		/// <summary>
-		/// Stops at the last CRLF, so any text after it is ignored; duplicate header names make
-		/// Dictionary.Add throw.
+		/// Stops at the last CRLF, so any text after it is ignored; of a header name given twice
+		/// the last value is kept.
 		/// </summary>
 		protected void ParseHeaders(string raw)
 		{
@@ -69,7 +69,7 @@ namespace Lorvotor.Net
 						// Splits at the first colon only, so a value may itself contain colons.
 						string val = line.Substring(del + 1);
 						val = val.Trim();
-						Headers.Add(key, val);
+						Headers[key] = val;
 					}
 				}
 
