@@ -85,7 +85,12 @@ namespace Lorvotor.Windows {
 			get { return m_Internal.DisplayLines; }
 		}
 		public Y2chDat Dat {
-			set { m_Dat = value; }
+			set {
+				// The inner control and its selection draw from the same dat.
+				m_Dat = value;
+				m_Internal.m_Dat = value;
+				m_Internal.SelectedInfo = new Y2chSelectedInfo(value);
+			}
 			get { return m_Dat; }
 		}
 		public int ItemHeight {

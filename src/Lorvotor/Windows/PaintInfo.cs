@@ -192,7 +192,12 @@ namespace Lorvotor.Windows
 
 		public void DrawRect(Rectangle rect, Color color)
 		{
-			g.DrawRectangle(new Pen(color), rect);
+			// The outline is filled through the HDC, edge by edge, inside rect: the Graphics
+			// draws nothing while its HDC is out.
+			FillRect(rect.X, rect.Y, rect.Width, 1, color);
+			FillRect(rect.X, rect.Bottom - 1, rect.Width, 1, color);
+			FillRect(rect.X, rect.Y, 1, rect.Height, color);
+			FillRect(rect.Right - 1, rect.Y, 1, rect.Height, color);
 		}
 
 		public void DrawRect(int x, int y, int width, int height, Color color)
@@ -211,9 +216,9 @@ namespace Lorvotor.Windows
 		public void DrawText(string text, Rectangle clip, Font font, Color fore, Color back, uint dt_flags)
 		{
 			Win32.RECT r = Win32.RECT.FromRectangle(clip);
-			Win32.SelectObject(m_hDC, GetFont(font));
-			Win32.SetTextColor(m_hDC, Win32.RGB(fore));
-			Win32.SetBkColor(m_hDC, Win32.RGB(back));
+			SelectFont(font);
+			SetTextColor(fore);
+			SetBkColor(back);
 			Win32.DrawTextW(m_hDC, text, text.Length, ref r, dt_flags);
 		}
 
@@ -248,8 +253,7 @@ namespace Lorvotor.Windows
 				if(clip.Width - sumWidth < 6)
 					notDispWidth = clip.Width - sumWidth;
 			}
-			// The flags form an else-if chain, so a vertical flag counts only when neither
-			// DT_RIGHT nor DT_CENTER is set.
+			// One horizontal flag and one vertical flag count, each in its own chain.
 			int x = 1;
 			int y = 0;
 			if((dt_flags&Win32.DT_RIGHT) != 0)
@@ -261,7 +265,7 @@ namespace Lorvotor.Windows
 				// Example: width 96, text 60 px, mark 6 px gives x = 15.
 				x = (clip.Width - sumWidth - notDispWidth) / 2;
 			}
-			else if((dt_flags&Win32.DT_VCENTER) != 0)
+			if((dt_flags&Win32.DT_VCENTER) != 0)
 			{
 				y = (clip.Height - measure.FontHeight) / 2 - 1;
 			}
@@ -286,7 +290,7 @@ namespace Lorvotor.Windows
 				for(int i=0; i<notDispWidth; i++)
 				{
 					if(i%2 != 0)
-						FillRect(r.right - notDispWidth + i - margine, r.top + y - margine, 1, 1, fore);
+						FillRect(r.right - notDispWidth + i - margine, r.top + y + margine, 1, 1, fore);
 				}
 			}
 		}

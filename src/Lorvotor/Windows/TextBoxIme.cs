@@ -143,7 +143,9 @@ namespace Lorvotor.Windows
             {
                 // Imeを許可する
                 ImeManager.ImmAssociateContextEx(Handle, IntPtr.Zero, IACE_DEFAULT);
-                ImeManager.ImmSetOpenStatus(IntPtr.Zero, (m_ImeMode == ImeMode.On));
+                IntPtr hIme = ImeManager.ImmGetContext(Handle);
+                ImeManager.ImmSetOpenStatus(hIme, (m_ImeMode == ImeMode.On));
+                ImeManager.ImmReleaseContext(Handle, hIme);
             }
         }
         /// <summary>

@@ -140,6 +140,7 @@ namespace Lorvotor.Windows
 		{
 			get{
 				if(m_FontUl == null || m_FontUl.Name != Font.Name || m_FontUl.Size != Font.Size){
+					if(m_FontUl != null) m_FontUl.Dispose();
 					m_FontUl = new Font(Font.Name, Font.Size, FontStyle.Underline);
 				}
 				return m_FontUl;
@@ -195,7 +196,7 @@ namespace Lorvotor.Windows
 			m_Parent.m_VScrollBar.LargeChange = dl;
 			m_Parent.m_VScrollBar.Minimum = dl - 1;
 			m_Parent.m_VScrollBar.Maximum = dat.ShowLineCount - 1 + dl - 1;
-			m_Parent.m_VScrollBar.Value = (this.TopShowLine < dl) ? dl - 1 : this.TopShowLine + dl - 1;
+			m_Parent.m_VScrollBar.Value = (this.TopShowLine < 0) ? dl - 1 : this.TopShowLine + dl - 1;
 			m_fDisableScroll = false;
 		}
 		

@@ -320,7 +320,8 @@ namespace Lorvotor.Windows
 			{
 				Pair pair = m_TopIndexes[i];
 
-				if(from_idx < 0 && word_index >= pair.Value1)
+				// The last display line that starts before the word, or at its first character.
+				if(word_index > pair.Value1 || (word_index == pair.Value1 && pair.Value2 == 0))
 				{
 					from_idx = m_ShowLine + i;
 				}

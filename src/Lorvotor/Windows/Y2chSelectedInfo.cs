@@ -116,8 +116,8 @@ namespace Lorvotor.Windows
 			Y2chWord selWord = m_Word;
 			int lineIndex = m_Line;
 
-			// If the current word has scrolled out of range, the search restarts from the first
-			// word of the edge line in the direction of travel.
+			// If the current word has scrolled out of range, the search restarts from the edge
+			// line in the direction of travel: its first word going on, its last going back.
 			if(selWord != null && !selWord.Line.CheckWordInShowRange(from, to, selWord.Index))selWord = null;
 
 			if(selWord == null)
@@ -133,7 +133,7 @@ namespace Lorvotor.Windows
 				{
 					var lines = m_Dat.GetShowLine(to);
 					if(lines ==  null|| lines.Count == 0)return false;
-					selWord = lines[0];
+					selWord = lines[lines.Count - 1];
 					lineIndex = selWord.Line.DatIndex;
 				}
 			}

@@ -210,6 +210,7 @@ namespace Lorvotor.Windows
 			Rectangle r2 = r;
 			r2.Inflate(-squish+1, -squish+1);
 			g.FillRectangle(brsh, r2);
+			brsh.Dispose();
 
 			if (_Image != null)
 			{
@@ -264,6 +265,7 @@ namespace Lorvotor.Windows
 				SizeF sz = g.MeasureString(Text, Font);
 				Point pt = CalcAlignedLocation(sz.ToSize());
 				g.DrawString(Text, this.Font, txtBrsh, pt.X, pt.Y);
+				txtBrsh.Dispose();
 			}
 
 			if (BorderStyle == BorderStyle.FixedSingle)
@@ -273,11 +275,11 @@ namespace Lorvotor.Windows
 				bdr.Height -= 1;
 				if (Focused)
 				{
-					g.DrawRectangle(new Pen(SystemColors.Highlight, (float)squish+1), bdr);
+					using (Pen pen = new Pen(SystemColors.Highlight, (float)squish+1)) g.DrawRectangle(pen, bdr);
 				}
 				else
 				{
-					g.DrawRectangle(new Pen(Color.Black, (float)squish+1), bdr);
+					using (Pen pen = new Pen(Color.Black, (float)squish+1)) g.DrawRectangle(pen, bdr);
 				}
 			}
 		}
@@ -322,8 +324,10 @@ namespace Lorvotor.Windows
 
 		private Color GetTransColor(Image image)
 		{
-			Bitmap bmp = new Bitmap(image);
-			return bmp.GetPixel(0,0) ;
+			using (Bitmap bmp = new Bitmap(image))
+			{
+				return bmp.GetPixel(0,0) ;
+			}
 		}
 
 	}

@@ -104,8 +104,9 @@ namespace Lorvotor.Windows {
 			base.OnTextChanged(e);
 			if (PaintOnTextChanged) {
 				// Painting immediately, outside the message loop, avoids the delay of Invalidate.
-				// The Graphics created here is not disposed.
-				PaintControl(CreateGraphics());
+				Graphics g = CreateGraphics();
+				PaintControl(g);
+				g.Dispose();
 			} else {
 				Invalidate();
 			}

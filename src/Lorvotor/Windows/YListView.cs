@@ -189,6 +189,7 @@ namespace Lorvotor.Windows
             {
                 m_ListView = value;
                 m_SubItems.ListView = value;
+                m_SubItems.Item = this;
             }
         }
 

@@ -348,7 +348,7 @@ namespace Lorvotor.Windows
             // Setting Value here would raise ValueChanged and scroll a second time. The flag makes
             // the handler ignore it.
             m_fDisableScroll = true;
-            m_VScrollBar.Value = m_TopIndex < display_lines ? display_lines - 1 : m_TopIndex + display_lines - 1;
+            m_VScrollBar.Value = m_TopIndex < 0 ? display_lines - 1 : m_TopIndex + display_lines - 1;
             m_fDisableScroll = false;
         }
 
@@ -886,10 +886,9 @@ namespace Lorvotor.Windows
 
                     foreach (YListViewItem item in Items)
                     {
-                        // The scan stops at the first item that has no sub-item for this column.
-                        // Items after it are not measured.
+                        // An item that has no sub-item for this column is passed over.
                         if (item.SubItems.Count <= header.Index)
-                            break;
+                            continue;
                         w = measure.MeasureString(item.SubItems[header.Index].Text);
                         width = Math.Max(width, w);
                     }

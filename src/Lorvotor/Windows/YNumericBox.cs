@@ -247,7 +247,8 @@ namespace Lorvotor.Windows
 		protected override void OnTextChanged(EventArgs e)
 		{
 			base.OnTextChanged (e);
-			// Drops everything but digits (and '.' when decimals are allowed); setting Text raises
+			// Drops everything but digits (and '.' when decimals are allowed, '-' when the minimum is
+			// below zero); setting Text raises
 			// TextChanged again, and that second pass changes nothing.
 			base.Text = Trim(base.Text);
 		}
@@ -255,6 +256,7 @@ namespace Lorvotor.Windows
 		{
 			string buf = "0123456789";
 			if (m_DecimalPlacies > 0) buf += ".";
+			if (m_Minimum < 0) buf += "-";
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			foreach (char c in p)
 			{
