@@ -338,6 +338,8 @@ namespace Lorvotor._2ch {
 			// Threads with no downloaded bytes are never written to XML.
 			if (Range > 0) {
 				Util.SerializeObject<ThreadInfo>(XmlPath, this);
+				// The folder is listed again, now holding these files.
+				s_ExistsFileDir = "";
 			}
 		}
 
@@ -539,6 +541,14 @@ namespace Lorvotor._2ch {
 			}
 		}
 
+		// ダウンロードハンドラの追加（実行中のダウンロードへ）
+		public void AddHandler(_2chClient.DataArrivedEventHandler handler) {
+			_2chClient client = m_Client;
+			if (client != null) {
+				client.DataArrived += handler;
+			}
+		}
+
 		// ダウンロードハンドラの削除
 		public void RemoveHandler(_2chClient.DataArrivedEventHandler handler) {
 			if (m_Client != null) {
@@ -608,8 +618,8 @@ namespace Lorvotor._2ch {
 			if (i >= 0) {
 				i += ("BBS_NONAME_NAME=".Length);
 				int j = text.IndexOf('\n', i);
-				// The value runs up to the next LF. If the text has no LF after the key, j is -1
-				// and Substring throws.
+				// The value runs up to the next LF, or to the end on the last line.
+				if (j < 0) j = text.Length;
 				this.NoNameName = text.Substring(i, j - i);
 			}
 			return text;
@@ -622,9 +632,9 @@ namespace Lorvotor._2ch {
 			string path = _2chManager.Instance.Config.LogPath + "\\" +
 				this.BoardInfo.Category + "\\" + this.BoardInfo.BoardName + "\\" + title_ext;
 			FileInfo finfo = new FileInfo(path);
-			// Cached reference files expire daily; anything written before today is deleted. A
-			// missing file reports a very old time, so it takes this path harmlessly.
-			if (finfo.LastWriteTime < DateTime.Today) {
+			// With delete_old, cached reference files expire daily; anything written before today
+			// is deleted. A missing file reports a very old time, so it takes this path harmlessly.
+			if (delete_old && finfo.LastWriteTime < DateTime.Today) {
 				RemoveFile(title_ext);
 			}
 			if (File.Exists(path)) {
@@ -680,6 +690,7 @@ namespace Lorvotor._2ch {
 			// Written even with no bytes left (Save skips that), so the next start does not read
 			// back the old Range and LastModified.
 			Util.SerializeObject<ThreadInfo>(XmlPath, this);
+			s_ExistsFileDir = "";
 		}
 
 		public ThreadInfo SearchNextThread() {

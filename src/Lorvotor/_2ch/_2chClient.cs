@@ -100,17 +100,20 @@ namespace Lorvotor._2ch
 			Lorvotor.Common.StopWatch watch = new StopWatch();
 			watch.Start();
 			
-			// A new request made while another is reading asks that reader to close and return.
-			// Both flags are reset in finally.
+			// A new request made while another is reading asks that reader to close and return,
+			// and waits until it has let go of the buffer; that request is spent then. Both flags
+			// are reset in finally.
 			if ( m_Connecting )
 				m_SuspendRequested = true;
 
+			Monitor.Enter( m_Semaphore );
 			try
 			{
+				m_SuspendRequested = false;
 				m_Connecting = true;
 
 				HttpWebRequest request = (HttpWebRequest)WebRequest.Create( url );
-				request.UserAgent = "Monazilla/1.00 (Y2/0.96)";
+				request.UserAgent = UserAgent;
 				if ( m_Gzip )
 				{	
 					request.Headers.Add("Accept-Encoding", "gzip");
@@ -161,6 +164,7 @@ namespace Lorvotor._2ch
 			{
 				m_Connecting = false;
 				m_SuspendRequested = false;
+				Monitor.Exit( m_Semaphore );
 			}
 		}
 
@@ -197,11 +201,14 @@ namespace Lorvotor._2ch
 			NetUtil.ConnectForUrl( m_Url );
 
 			bool cancel = false;
+			// As in Get: an earlier reader is asked to stop, and this one waits until it has.
 			if ( m_Connecting ){
 				m_SuspendRequested = true;
 			}
 
+			Monitor.Enter( m_Semaphore );
 			try{
+				m_SuspendRequested = false;
 				m_Connecting = true;
 
 
@@ -307,14 +314,18 @@ namespace Lorvotor._2ch
 					}
 
 					if ( rlen == 0 )
+					{
+						// A body whose first line never ends is no dat either.
+						isHtml = len > 0 && Array.IndexOf<byte>( m_Buff, (byte)'\n', 0, len) < 0;
 						break;
+					}
 					
 					// 1行目に htmlがあったらダメ。
 					int pos = Array.IndexOf<byte>( m_Buff, (byte)'\n', 0, len);
 					if ( pos < 0 )
 					{
-						isHtml = true;
-						break;
+						// The first line is not whole yet: read on.
+						continue;
 					}
 
 					string msg = _2chManager.MS932.GetString( m_Buff, 0, pos );
@@ -331,8 +342,7 @@ namespace Lorvotor._2ch
 				}while ( cancel == false );
 
 
-				response.Close();
-
+				// The response is closed after the final callback, which still reads it.
 				if ( isHtml )
 				{
 					// html だったら無視する。
@@ -340,11 +350,22 @@ namespace Lorvotor._2ch
 				}
 				else
 					OnDataArrived(len, len, true, response.StatusCode, ref cancel);
+
+				response.Close();
+			}
+			catch ( Exception )
+			{
+				// A body past the buffer or a failed read ends the download as a failed one, as a
+				// network error does, instead of ending the process.
+				if ( m_Response != null )
+					m_Response.Close();
+				OnDataArrived(0, 0, true, HttpStatusCode.InternalServerError, ref cancel);
 			}
 			finally
 			{
 				m_Connecting = false;
 				m_SuspendRequested = false;
+				Monitor.Exit( m_Semaphore );
 			}
 		}
 

@@ -361,6 +361,7 @@ namespace Lorvotor._2ch {
                 System.IO.Stream stm = a.GetManifestResourceStream("Y2.key.ini");
                 byte[] buff = new byte[stm.Length];
                 stm.Read(buff, 0, buff.Length);
+                stm.Close();
                 Util.WriteFile(path, buff, buff.Length);
                 if (!File.Exists(path)) {
                     return;
