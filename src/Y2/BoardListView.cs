@@ -171,7 +171,7 @@ namespace Y2
 		{
 			// The category is taken from the open thread list's board only when no category has
 			// been set.
-			if (Category == null && MainForm.GetInstance().ThreadListView.BoardInfo != null)
+			if (string.IsNullOrEmpty(Category) && MainForm.GetInstance().ThreadListView.BoardInfo != null)
 			{
 				Category = MainForm.GetInstance().ThreadListView.BoardInfo.Category;
 			}

@@ -508,6 +508,12 @@ namespace Y2
 			else if(fItem.ItemType == FavoriteItemType.THREAD)
 			{
 				BoardInfo bInfo = _2chManager.Instance.Menu.GetBoardInfo( fItem.CategoryName, fItem.BoardName );
+				// A board that the menu no longer holds is reported, and the list stays open.
+				if (bInfo == null)
+				{
+					MainForm.GetInstance().Message = "「"+fItem.Title+"」の板が見つかりません。";
+					return;
+				}
 				// The category and board name come from the BoardInfo just looked up, not from the
 				// stored item.
 				ThreadInfo tInfo = _2chManager.Instance.GetThreadInfo(bInfo.Category, bInfo.BoardName, fItem.ThreadKey);
@@ -533,7 +539,7 @@ namespace Y2
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
 		{
 			base.OnClosing(e);
-			ImeManager.ImmReleaseContext( this.Handle, m_DefaultIme );
+			ImeManager.ImmAssociateContext( this.Handle, m_DefaultIme );
 
 		}
 

@@ -232,16 +232,15 @@ namespace Y2
                     }
                     return true;
                 case _2chFunction.PageUp:
-                    // Page up moves DisplayLines + 1 lines while page down moves DisplayLines - 1.
-                    // For example, with 20 lines that is 21 up and 19 down. ResPrev and ResNext
-                    // use the same amounts.
-                    m_MainList.Scroll(-(m_MainList.DisplayLines + 1), true, false);
+                    // Page up and page down move DisplayLines - 1 lines, keeping one line of the
+                    // last page in view. ResPrev and ResNext use the same amounts.
+                    m_MainList.Scroll(-(m_MainList.DisplayLines - 1), true, false);
                     return true;
                 case _2chFunction.PageDown:
                     m_MainList.Scroll(m_MainList.DisplayLines - 1, true, false);
                     return true;
                 case _2chFunction.ResPrev:
-                    m_MainList.Scroll(-(m_MainList.DisplayLines + 1), true, false);
+                    m_MainList.Scroll(-(m_MainList.DisplayLines - 1), true, false);
                     return true;
                 case _2chFunction.ResNext:
                     m_MainList.Scroll(m_MainList.DisplayLines - 1, true, false);

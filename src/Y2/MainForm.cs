@@ -101,7 +101,6 @@ namespace Y2
 			}
 
 			// ハンドラー登録
-			Load += new EventHandler(MainForm_Load);
 			textSearch.KeyUp += new KeyEventHandler(textSearch_KeyUp);
 			textSearch.KeyDown += new KeyEventHandler(textSearch_KeyDown);
 			textSearch.KeyPress += new KeyPressEventHandler(textSearch_KeyPress);
@@ -557,6 +556,7 @@ namespace Y2
 
 		private void MainForm_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
+			m_AnyKeyPressed = true;
 			if (e.Handled)
 				return;
 
@@ -752,6 +752,7 @@ namespace Y2
 				Config.Updated = true;
 				ChangeFontAndMargine();
 			}
+			form.Dispose();
 		}
 
 		private void menuItemExit_Click(object sender, EventArgs e)

@@ -302,9 +302,9 @@ namespace Y2
             {
                 MenuItem item = m_MenuRoot.MenuItems[0];
                 m_MenuRoot.MenuItems.RemoveAt(0);
-                // The history entries are disposed; the shared separator and settings menu are
-                // kept, since disposing a menu disposes its items too.
-                if (item != m_MenuSeparator && item != m_MenuSettingRoot)
+                // The history entries are disposed; the shared separator, settings menu and none
+                // item are kept, since disposing a menu disposes its items too.
+                if (item != m_MenuSeparator && item != m_MenuSettingRoot && item != m_MenuNone)
                 {
                     item.Dispose();
                 }
@@ -1062,7 +1062,7 @@ namespace Y2
             for (int i = 0; i < m_History.Count; i++)
             {
                 BoardInfo info = m_History[i];
-                list.Add("item" + i.ToString(), info.Category + " " + info.BoardName);
+                list.Add("item" + i.ToString("000"), info.Category + " " + info.BoardName);
             }
             IniFile.WriteIniFile(filename, list);
             config.ThreadListSortKey = (int)m_SortKey;

@@ -100,9 +100,13 @@ namespace Y2 {
 					MainForm.GetInstance().Message = "ｽﾚ読込中...終了";
 				} else {
 					try {
-						// A download is already feeding this view through client_DataArrived, so a
-						// second one is not started.
-						if (m_Info.Downloading) return;
+						// A download already running for this thread is not started again: it feeds
+						// this view anew, from its first byte.
+						if (m_Info.Downloading) {
+							m_Offset = 0;
+							m_Info.AddHandler(client_DataArrived);
+							return;
+						}
 						MainForm.GetInstance().Message = "接続中...";
 						Lorvotor.Net.NetUtil.ConnectForUrl(m_Info.Url);
 						// Offset is reset before the request so the first chunk is appended from
@@ -653,9 +657,8 @@ namespace Y2 {
 			System.Collections.SortedList list = new System.Collections.SortedList();
 			for (int i = 0; i < m_History.Count; i++) {
 				ThreadInfo info = m_History[i];
-				// Keys are item0, item1 and so on. The SortedList orders them as strings, so
-				// item10 sorts before item2 when the history exceeds ten entries.
-				string key = "item" + i.ToString();
+				// Keys are item000, item001 and so on, so the SortedList keeps the history order.
+				string key = "item" + i.ToString("000");
 				string value = info.BoardInfo.Category + "<>" + info.BoardInfo.BoardName + "<>" + info.ThreadKey+ "<>" + info.Title;
 				list.Add(key, value);
 			}

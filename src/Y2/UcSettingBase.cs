@@ -44,6 +44,7 @@ namespace Y2
                 ctl.Text = "あいうえお";
                 ctl.Font = Font;
                 m_ItemHeight = ctl.Height + 2;
+                ctl.Dispose();
                 AutoScroll = true;
             }
         }

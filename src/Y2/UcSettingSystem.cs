@@ -46,8 +46,8 @@ namespace Y2
         public override void FormToConfig(_2chConfig config)
         {
             // The log folder changes only if the new path exists, is not a root, has none of the
-            // listed attributes, and is neither the application root nor Program Files. Any
-            // rejection keeps the old LogPath.
+            // listed attributes, and is neither the application root, Program Files nor a folder
+            // inside the log folder. Any rejection keeps the old LogPath.
             if (!config.LogPath.Equals(fileSelectControl1.Path))
             {
                 // ログフォルダ変更
@@ -69,6 +69,7 @@ namespace Y2
                         if ((dir.Attributes & (System.IO.FileAttributes.ReadOnly | System.IO.FileAttributes.Hidden | System.IO.FileAttributes.System | System.IO.FileAttributes.Temporary)) != 0
                             || path.Equals(Lorvotor._2ch._2chManager.Instance.Config.RootPath)
                             || path.Equals("\\Program Files", StringComparison.CurrentCultureIgnoreCase)
+                            || path.Replace('/', '\\').StartsWith(config.LogPath.Replace('/', '\\') + "\\", StringComparison.CurrentCultureIgnoreCase)
                             )
                         {
                             MessageBox.Show(string.Format("ログフォルダ設定：このフォルダは指定できません!", path));
@@ -87,16 +88,16 @@ namespace Y2
                                     // The old folder is deleted only when it is the default
                                     // RootPath\log. A folder the user chose stays after copying.
                                     string oldpath = config.RootPath + "\\log";
+                                    // A delete that fails partway leaves the copy in use.
                                     if (config.LogPath.Equals(oldpath))
                                     {
-                                        System.IO.Directory.Delete(config.LogPath, true);
+                                        try { System.IO.Directory.Delete(config.LogPath, true); } catch (Exception) { }
                                     }
                                 }
                             }
                             catch (Exception)
                             {
-                                // A failure in either the copy or the delete keeps the old
-                                // LogPath.
+                                // A failed copy keeps the old LogPath.
                                 MessageBox.Show(string.Format("フォルダ：{0} にログを作成できません!", path));
                                 logCopied = false;
                             }

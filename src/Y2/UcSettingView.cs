@@ -48,8 +48,9 @@ namespace Y2 {
 		{
 			InitializeComponent();
 
-			// Boxed ints are added after the designer's "0 pt" to "2 pt" strings. Only int items
+			// Boxed ints take the place of the designer's "0 pt" to "2 pt" strings: only int items
 			// match config.Margine in ConfigToForm and pass the int check in FormToConfig.
+			m_ComboBoxMargine2.Items.Clear();
 			m_ComboBoxMargine2.Items.Add(0);
 			m_ComboBoxMargine2.Items.Add(1);
 			m_ComboBoxMargine2.Items.Add(2);
@@ -82,7 +83,6 @@ namespace Y2 {
 			if(!m_FontSelect1.SelectedFont.Equals(config.Font)){
 				config.Font = m_FontSelect1.SelectedFont;
 			}
-			// Picking one of the text items leaves the margin unchanged.
 			if(m_ComboBoxMargine2.SelectedItem is int && config.Margine != (int)m_ComboBoxMargine2.SelectedItem){
 				config.Margine = (int)m_ComboBoxMargine2.SelectedItem;
 			}

@@ -61,7 +61,8 @@ namespace belnoro.Windows.Uc
                 if (p.PropertyType == typeof(Color))
                 {
                     comboBoxColorName.Items.Add(p.Name);
-                    Color c = (Color)p.GetValue(null, null);
+                    // Keyed by value alone, so a colour made from R, G and B finds its name.
+                    Color c = Color.FromArgb(((Color)p.GetValue(null, null)).ToArgb());
                     if (!m_NamedColors.ContainsKey(c))
                     {
                         m_NamedColors.Add(c, p.Name);
@@ -94,6 +95,7 @@ namespace belnoro.Windows.Uc
 
         private void SetColorToName(Color c)
         {
+            c = Color.FromArgb(c.ToArgb());
             if (m_NamedColors.ContainsKey(c))
             {
                 comboBoxColorName.SelectedItem = m_NamedColors[c];
@@ -113,7 +115,7 @@ namespace belnoro.Windows.Uc
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             base.OnClosing(e);
-            ImeManager.ImmReleaseContext(this.Handle, m_DefaultIme);
+            ImeManager.ImmAssociateContext(this.Handle, m_DefaultIme);
         }
 
         protected override void OnResize(EventArgs e)

@@ -120,6 +120,7 @@ namespace belnoro.Windows.Uc
             {
                 comboFontName.Items.Add(f.Name);
             }
+            collection.Dispose();
             comboFontName.SelectedIndex = 0;
 
             // フォントサイズ

@@ -155,9 +155,9 @@ namespace belnoro.Windows.Uc
 
 		private void textBox1_Click(object sender, EventArgs e)
 		{
-			// Capture starts only from idle, so only one box captures at a time and Parent_KeyDown
-			// is attached at most once.
-			if (m_CaptureTarget == 0)
+			// Capture starts only from idle or just after one ended, so only one box captures at a
+			// time and Parent_KeyDown is attached at most once.
+			if (m_CaptureTarget == 0 || m_CaptureTarget == 3)
 			{
 				m_CaptureTarget = 1;
 				textBox1.Text = "受付中";
@@ -169,7 +169,7 @@ namespace belnoro.Windows.Uc
 
 		private void textBox2_Click(object sender, EventArgs e)
 		{
-			if (m_CaptureTarget == 0)
+			if (m_CaptureTarget == 0 || m_CaptureTarget == 3)
 			{
 				m_CaptureTarget = 2;
 				textBox2.Text = "受付中";
