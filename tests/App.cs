@@ -58,6 +58,8 @@ namespace Y2.Tests
 				File.Delete(Path.Combine(Root, f));
 			if (Directory.Exists(Path.Combine(Root, "log")))
 				Directory.Delete(Path.Combine(Root, "log"), true);
+			// and no folder listing that ThreadInfo kept of what was deleted here
+			typeof(ThreadInfo).GetField("s_ExistsFileDir", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
 			NewManager();
 		}
 
@@ -65,8 +67,6 @@ namespace Y2.Tests
 		public static _2chManager NewManager()
 		{
 			typeof(_2chManager).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			// and no folder listing that ThreadInfo kept from before
-			typeof(ThreadInfo).GetField("s_ExistsFileDir", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
 			return _2chManager.Instance;
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Lorvotor._2ch;
@@ -65,6 +66,21 @@ namespace Y2.Tests
 				App.Click(form, "menuItemFavoriteList");
 				Assert.Equal(ViewType.ThreadList, form.ViewType);
 				Assert.Equal("newsplus", form.ThreadListView.BoardInfo.BoardKey);
+
+				// a thread whose board the menu no longer holds is reported, and the list stays open
+				File.WriteAllLines(Path.Combine(Server.Data, "menu.txt"), File.ReadAllLines(Path.Combine(Server.Data, "menu.txt")).Skip(1).ToArray());
+				form.ViewType = ViewType.Category;
+				App.Click(form, "menuItemUpdate");
+				App.Answer(f =>
+				{
+					FavoriteListForm fav = (FavoriteListForm)f;
+					fav.m_MainList.SelectedIndex = 0;
+					App.Field<MenuItem>(fav, "menuItemOpen").PerformClick();
+					Assert.True(fav.Visible);
+					App.Field<MenuItem>(fav, "menuItemBack").PerformClick();
+				});
+				App.Click(form, "menuItemFavoriteList");
+				Assert.Contains("の板が見つかりません", App.Message(form));
 				App.Answer(f =>
 				{
 					FavoriteListForm fav = (FavoriteListForm)f;

@@ -1,9 +1,13 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Lorvotor._2ch;
 using Lorvotor.Common;
+using Lorvotor.Net;
 using Xunit;
 
 namespace Y2.Tests
@@ -72,6 +76,38 @@ namespace Y2.Tests
 			Assert.Equal("値 です", read.GetString("名前", "").TrimEnd('\r'));
 			Assert.Equal(42, read.GetInt("Count", 0));
 			Assert.Equal(-1, read.GetInt("Missing", -1));
+		}
+
+		[Fact]
+		public void UnixTimeRangesCookiesAndHeadersFollowTheirRules()
+		{
+			// Unix time counts from 1970-01-01 UTC, whatever kind the time is
+			Assert.Equal(0, Util.DateTimeToUnixTime(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)));
+			Assert.Equal(86400, Util.DateTimeToUnixTime(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc).ToLocalTime()));
+			// a range that holds another overlaps it
+			MethodInfo overlap = typeof(Util).GetMethod("Overlap", BindingFlags.NonPublic | BindingFlags.Static);
+			Assert.True((bool)overlap.Invoke(null, new object[] { 5, 6, 1, 10 }));
+			Assert.False((bool)overlap.Invoke(null, new object[] { 5, 6, 7, 10 }));
+			// a cookie is sent until it expires; a header given twice keeps its last value
+			List<Cookie> cookies = new List<Cookie> { new Cookie("a", "1", "/", DateTime.Now.AddDays(1)), new Cookie("b", "2", "/", DateTime.Now.AddDays(-1)) };
+			Assert.Equal("a=1;", Cookie.ToString(cookies));
+			Assert.Equal("b=2", HttpResult.Parse("HTTP/1.0 200 OK\r\nSet-Cookie: a=1\r\nSet-Cookie: b=2\r\n\r\n<html></html>").Headers["Set-Cookie"]);
+		}
+
+		[Fact]
+		public void FontCachesOfSizesThatDifferInTheFractionAreKeptApart()
+		{
+			App.Ui(() =>
+			{
+				string dir = Path.Combine(Path.GetTempPath(), "y2-measure");
+				if (Directory.Exists(dir)) Directory.Delete(dir, true);
+				Directory.CreateDirectory(dir);
+				TextMeasure.Initialize(dir);
+				TextMeasure.GetMeasure(new Font(FontFamily.GenericSansSerif, 9));
+				TextMeasure.Terminate();
+				Assert.Equal(9.5f, TextMeasure.GetMeasure(new Font(FontFamily.GenericSansSerif, 9.5f)).Font.Size);
+				TextMeasure.Terminate();
+			});
 		}
 
 		[Fact]

@@ -54,6 +54,10 @@ namespace Y2.Tests
 					Assert.True(App.Field<TextBox>(basic, "textBox8").Enabled);
 					maru.CheckState = CheckState.Unchecked;
 					App.Field<MenuItem>(f, "menuItemView").PerformClick();
+					// the margins are offered once each, and the one picked is kept
+					ComboBox margin = App.Field<ComboBox>(Page<UcSettingView>(f), "m_ComboBoxMargine2");
+					Assert.Equal(5, margin.Items.Count);
+					margin.SelectedIndex = 2;
 					// the colour button opens ColorSelectForm (answered below)
 					Control link = App.Field<belnoro.Windows.Uc.ColorSelectCtl>(Page<UcSettingView>(f), "colorSelectLinkColor9");
 					Press(link);
@@ -61,7 +65,20 @@ namespace Y2.Tests
 					Press(link);
 					App.Field<MenuItem>(f, "menuItemKey").PerformClick();
 					foreach (Control c in Page<UcSettingKey>(f).Controls)
-						if (c.Name == "key" + (int)_2chFunction.Refresh) ((belnoro.Windows.Uc.KeyBindCtl)c).Key2 = Keys.F8;
+						if (c.Name == "key" + (int)_2chFunction.Refresh)
+						{
+							// a click on the other box, after the first lost the focus, captures there
+							belnoro.Windows.Uc.KeyBindCtl key = (belnoro.Windows.Uc.KeyBindCtl)c;
+							Control box1 = App.Field<Control>(key, "textBox1"), box2 = App.Field<Control>(key, "textBox2");
+							box1.Focus();
+							Press(box1);
+							box2.Focus();
+							Press(box2);
+							Assert.Equal("受付中", box2.Text);
+							box1.Focus();
+							key.Key1 = Keys.F5;
+							key.Key2 = Keys.F8;
+						}
 					App.Field<MenuItem>(f, "menuItemOk").PerformClick();
 				}, dialog => dialog.DialogResult = DialogResult.Cancel, colors =>
 				{
@@ -79,6 +96,7 @@ namespace Y2.Tests
 				// the kept colour dialog lets go of the settings dialog
 				Assert.Null(colours.Owner);
 				Assert.Equal(4, config.HistoryMax);
+				Assert.Equal(2, config.Margine);
 				Assert.Equal(newLog, config.LogPath);
 				Assert.True(File.Exists(newLog + "/ニュース/marker.txt"));
 				Assert.Equal(Color.FromArgb(200, 0, 100).ToArgb(), ThreadTests.Box(form.ThreadView).LinkColor.ToArgb());
@@ -100,6 +118,16 @@ namespace Y2.Tests
 				}, box => { refused = App.MessageText(box); box.Close(); });
 				App.Click(form, "menuItemSetting");
 				Assert.Equal("フォルダ：/no/such/folder は存在しません!", refused);
+				// so is a folder inside the log folder, which the copy would fill with itself
+				string inside = Path.Combine(newLog, "sub");
+				Directory.CreateDirectory(inside);
+				App.Answer(f =>
+				{
+					App.Field<FileSelectControl>(Page<UcSettingSystem>(f), "fileSelectControl1").Path = inside;
+					App.Field<MenuItem>(f, "menuItemOk").PerformClick();
+				}, box => { refused = App.MessageText(box); box.Close(); });
+				App.Click(form, "menuItemSetting");
+				Assert.Equal("ログフォルダ設定：このフォルダは指定できません!", refused);
 				Assert.Equal(newLog, config.LogPath);
 				App.Exit(form);
 

@@ -32,6 +32,7 @@ namespace Y2.Tests
 				YListView list = ThreadTests.List(view);
 				ThreadTests.OpenBoard(form, ThreadTests.Board("ニュース", "newsplus"));
 				Assert.Equal(new[] { "雑談スレ その２", "【速報】テストのスレ" }, Titles(list));
+				Assert.Same(list.Columns[1], list.Items[0].SubItems[1].Column);
 				Assert.EndsWith("雑談スレ その２ ", App.Field<YLabel>(form, "textBoxMessage").Text);
 
 				// the cached list is read again; 最新取得 downloads it anew

@@ -51,6 +51,9 @@ namespace Y2.Tests
 				Assert.Equal(1, box.CureResNo);
 				App.Key(form, Keys.PageDown);
 				Assert.Equal(box.DisplayLines - 1, box.TopLine);
+				// the bar's value is the bottom line in view, also after a repaint
+				App.Field<Control>(box, "m_Internal").Refresh();
+				Assert.Equal(box.TopLine + box.DisplayLines - 1, App.Field<VScrollBar>(box, "m_VScrollBar").Value);
 				App.Key(form, Keys.PageUp);
 				Assert.True(box.TopLine == 0, "PageUp " + box.TopLine);
 				// Up and Down move the selection over the links (post numbers, IDs) in view
@@ -102,8 +105,9 @@ namespace Y2.Tests
 				Y2chDat dat = NewDat("<A HREF=http://news.2ch.net/y/>y</A>");
 				dat.SetDat("太郎<b>様</b><>sage<>2023/11/16(木) 10:00:00 ID:Ab12+/x<> 一行目 <br> &gt;&gt;1 見て http://example.com/a <>題名\n"
 					+ "名無し<><>2023/11/16(木) 10:01:00<> &gt;&gt;1-2 だよ <>\n"
+					+ "名無し<><>2023/11/16(木) 10:02:00<> Q&A は 1;2 &#9829; &amp;; <>\n"
 					, Y2chBbsType.Bbs2ch);
-				Assert.Equal(2, dat.ResNum);
+				Assert.Equal(3, dat.ResNum);
 				Y2chRes first = dat.GetRes(1);
 				Assert.Equal("太郎様", first.Name);
 				Assert.Equal("sage", first.Mail);
@@ -112,14 +116,16 @@ namespace Y2.Tests
 				Assert.Equal("", dat.GetRes(2).Id);
 				List<Y2WordType> types = new List<Y2WordType>();
 				List<string> body = new List<string>();
-				foreach (Y2chLine line in first.Lines)
-				{
-					if (line.IsHeader || line.IsSeparator) continue;
-					string text = "";
-					foreach (Y2chWord w in line.Words) { types.Add(w.WordType); text += w.Text; }
-					body.Add(text.Trim());
-				}
-				Assert.Equal(new[] { "一行目", ">>1 見て http://example.com/a" }, body.ToArray());
+				foreach (Y2chRes res in new[] { first, dat.GetRes(3) })
+					foreach (Y2chLine line in res.Lines)
+					{
+						if (line.IsHeader || line.IsSeparator) continue;
+						string text = "";
+						foreach (Y2chWord w in line.Words) { types.Add(w.WordType); text += w.Text; }
+						body.Add(text.Trim());
+					}
+				// a plain '&' stays text; entities, numeric ones too, decode
+				Assert.Equal(new[] { "一行目", ">>1 見て http://example.com/a", "Q&A は 1;2 ♥ &;" }, body.ToArray());
 				Assert.Contains(Y2WordType.Anchor, types);
 				Assert.Contains(Y2WordType.Url, types);
 				// replies to a post: every post whose anchors name it
@@ -172,6 +178,9 @@ namespace Y2.Tests
 			Assert.Equal(HttpStatusCode.NotModified, Fetch(url, DateTime.Now.AddDays(1), 0)[0]);
 			Assert.Equal(HttpStatusCode.RequestedRangeNotSatisfiable, Fetch(url, _2chClient.DefaultDate, size)[0]);
 			Assert.Equal(HttpStatusCode.ServiceUnavailable, Fetch("http://news.2ch.net/newsplus/dat/1600000000.dat", _2chClient.DefaultDate, 0)[0]);
+			// a dat past the client's buffer fails as a download, and the program goes on
+			System.IO.File.WriteAllText(System.IO.Path.Combine(Server.Data, "news.2ch.net/newsplus/dat/1700000902.dat"), Dat(20000), Encoding.GetEncoding(932));
+			Assert.Equal(HttpStatusCode.InternalServerError, Fetch("http://news.2ch.net/newsplus/dat/1700000902.dat", _2chClient.DefaultDate, 0)[0]);
 		}
 	}
 }

@@ -90,6 +90,11 @@ namespace Y2.Tests
 				Wait.Until(() => !info.Downloading && App.Field<YLabel>(form, "textBoxMessage").Text.Contains("誰も書いてない"));
 				Assert.Equal(5, dat.MaxResNo);
 				App.Exit(form);
+
+				// the next start reads the saved thread, though its folder was listed before it was saved
+				form = App.Start();
+				Assert.Equal(5, _2chManager.Instance.GetThreadInfo(Board("ニュース", "newsplus"), "1700000000").ResNum);
+				App.Exit(form);
 			});
 		}
 	}
