@@ -13,6 +13,8 @@ DATA_DIR holds
   HOST/BOARD/SETTING.TXT        BBS_NONAME_NAME=...
   HOST/BOARD/dat/KEY.dat        the threads, Shift_JIS: name<>mail<>date ID:x<>body<>title
   HOST/BOARD/kako/KEY.dat       threads that fell (dat落ち): their dat answers an HTML page
+  HOST/BOARD/slow/KEY           threads whose whole dat comes as a slow line sends it: half its
+                                first line, then the rest two seconds later
 Posts are appended to the dat files.
 """
 import email.utils
@@ -187,6 +189,16 @@ class Handler(BaseHTTPRequestHandler):
                 return self.answer(416, b"", headers)
             headers.append(("Content-Range", "bytes %d-%d/%d" % (start, len(data) - 1, len(data))))
             return self.answer(206, data[start:], headers)
+        if os.path.exists(os.path.join(d, "slow", key)):
+            self.send_response(200)
+            for k, v in headers + [("Content-Length", str(len(data)))]:
+                self.send_header(k, v)
+            self.end_headers()
+            half = data.index(b"\n") // 2
+            self.wfile.write(data[:half])
+            self.wfile.flush()
+            time.sleep(2)
+            return self.wfile.write(data[half:])
         self.answer(200, data, headers)
 
     def offlaw(self, host, board, key, first):

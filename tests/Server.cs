@@ -49,6 +49,12 @@ namespace Y2.Tests
 			foreach (string d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
 		}
 
+		/// <summary>Has the server send a thread's dat as a slow line does.</summary>
+		public static void Slow(string board, string key)
+		{
+			File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Data, board, "slow")).FullName, key), "");
+		}
+
 		/// <summary>Appends a post to a thread of the server's data, as another reader would.</summary>
 		public static void AddPost(string board, string key, string body)
 		{

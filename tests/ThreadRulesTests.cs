@@ -175,6 +175,9 @@ namespace Y2.Tests
 			string url = "http://news.2ch.net/newsplus/dat/1700000100.dat";
 			int size = (int)new System.IO.FileInfo(System.IO.Path.Combine(Server.Data, "news.2ch.net/newsplus/dat/1700000100.dat")).Length;
 			Assert.Equal(HttpStatusCode.OK, Fetch(url, _2chClient.DefaultDate, 0)[0]);
+			// a first line that comes in pieces is still a dat
+			Server.Slow("news.2ch.net/newsplus", "1700000100");
+			Assert.Equal(HttpStatusCode.OK, Fetch(url, _2chClient.DefaultDate, 0)[0]);
 			Assert.Equal(HttpStatusCode.NotModified, Fetch(url, DateTime.Now.AddDays(1), 0)[0]);
 			Assert.Equal(HttpStatusCode.RequestedRangeNotSatisfiable, Fetch(url, _2chClient.DefaultDate, size)[0]);
 			Assert.Equal(HttpStatusCode.ServiceUnavailable, Fetch("http://news.2ch.net/newsplus/dat/1600000000.dat", _2chClient.DefaultDate, 0)[0]);

@@ -89,6 +89,13 @@ namespace Y2.Tests
 				App.Click(form, "menuItemUpdate");
 				Wait.Until(() => !info.Downloading && App.Field<YLabel>(form, "textBoxMessage").Text.Contains("誰も書いてない"));
 				Assert.Equal(5, dat.MaxResNo);
+
+				// a thread left while it downloads, and opened again before that ends, shows its posts
+				ThreadInfo slow = _2chManager.Instance.GetThreadInfo(Board("ニュース", "newsplus"), "1700000100");
+				Server.Slow("news.2ch.net/newsplus", "1700000100");
+				form.SetView(ViewType.Thread, slow);
+				form.SetView(ViewType.Thread, info);
+				OpenThread(form, slow, 2);
 				App.Exit(form);
 
 				// the next start reads the saved thread, though its folder was listed before it was saved
