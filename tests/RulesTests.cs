@@ -79,7 +79,7 @@ namespace Y2.Tests
 		}
 
 		[Fact]
-		public void UnixTimeRangesCookiesAndHeadersFollowTheirRules()
+		public void UnixTimeRangesCookiesAndHttpFollowTheirRules()
 		{
 			// Unix time counts from 1970-01-01 UTC, whatever kind the time is
 			Assert.Equal(0, Util.DateTimeToUnixTime(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)));
@@ -92,6 +92,20 @@ namespace Y2.Tests
 			List<Cookie> cookies = new List<Cookie> { new Cookie("a", "1", "/", DateTime.Now.AddDays(1)), new Cookie("b", "2", "/", DateTime.Now.AddDays(-1)) };
 			Assert.Equal("a=1;", Cookie.ToString(cookies));
 			Assert.Equal("b=2", HttpResult.Parse("HTTP/1.0 200 OK\r\nSet-Cookie: a=1\r\nSet-Cookie: b=2\r\n\r\n<html></html>").Headers["Set-Cookie"]);
+			// the HTTP client reaches a host whose address is IPv6
+			System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.IPv6Loopback, 0);
+			listener.Start();
+			System.Threading.Tasks.Task.Run(() =>
+			{
+				using (System.Net.Sockets.TcpClient c = listener.AcceptTcpClient())
+				{
+					c.GetStream().Read(new byte[1024], 0, 1024);
+					byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\n\r\n<html>ok</html>");
+					c.GetStream().Write(answer, 0, answer.Length);
+				}
+			});
+			Assert.Equal(200, new HttpClient("::1", ((System.Net.IPEndPoint)listener.LocalEndpoint).Port, 1024, HttpClient.DefaultUserAgent).GetByResult("/").Code);
+			listener.Stop();
 		}
 
 		[Fact]
