@@ -29,6 +29,8 @@ namespace Y2.Tests
 			Server.Start();
 			System.IO.File.WriteAllText(System.IO.Path.Combine(Server.Data, "news.2ch.net/newsplus/dat/1700000900.dat"), Dat(250), Encoding.GetEncoding(932));
 			System.IO.File.WriteAllText(System.IO.Path.Combine(Server.Data, "news.2ch.net/newsplus/dat/1700000901.dat"), Dat(120), Encoding.GetEncoding(932));
+			System.IO.File.WriteAllText(System.IO.Path.Combine(Server.Data, "news.2ch.net/newsplus/dat/1700000903.dat"),
+				"名無し<><>2023/11/16(木) 10:00:00 ID:id<>" + string.Concat(System.Linq.Enumerable.Repeat(" ああ &gt;&gt;1 <br>", 60)) + " <>長いレス\n" + Dat(2).Split('\n')[1] + "\n", Encoding.GetEncoding(932));
 			App.Ui(() =>
 			{
 				MainForm form = ThreadTests.StartWithMenu();
@@ -68,6 +70,13 @@ namespace Y2.Tests
 				App.Key(form, Keys.End);
 				ThreadTests.OpenThread(form, _2chManager.Instance.GetThreadInfo(ThreadTests.Board("ニュース", "newsplus"), "1700000901"), 120);
 				Assert.Equal(0, box.TopLine);
+				// back at the top from the end, the selection is the last link in view, on a bottom
+				// line that starts with plain text
+				ThreadTests.OpenThread(form, _2chManager.Instance.GetThreadInfo(ThreadTests.Board("ニュース", "newsplus"), "1700000903"), 2);
+				App.Key(form, Keys.End);
+				App.Key(form, Keys.Home);
+				Assert.Equal(Y2WordType.Anchor, box.SelectedInfo.Word.WordType);
+				Assert.Equal(box.TopLine + box.DisplayLines - 1, box.SelectedInfo.ShowLine);
 				App.Exit(form);
 			});
 		}
