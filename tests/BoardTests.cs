@@ -37,6 +37,11 @@ namespace Y2.Tests
 				Assert.Equal(ViewType.ThreadList, form.ViewType);
 				Assert.Equal("software", form.ThreadListView.BoardInfo.BoardKey);
 				Wait.Until(() => ThreadTests.List(form.ThreadListView).Items.Count == 1);
+
+				// 最新取得 reloads the board list, whose top row is not its first
+				form.ViewType = ViewType.Category;
+				App.Click(form, "menuItemUpdate");
+				Assert.Equal(5, ThreadTests.List(form.BoardListView).Items.Count);
 				App.Exit(form);
 			});
 		}

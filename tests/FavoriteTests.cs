@@ -67,14 +67,17 @@ namespace Y2.Tests
 				Assert.Equal(ViewType.ThreadList, form.ViewType);
 				Assert.Equal("newsplus", form.ThreadListView.BoardInfo.BoardKey);
 
-				// a thread whose board the menu no longer holds is reported, and the list stays open
-				File.WriteAllLines(Path.Combine(Server.Data, "menu.txt"), File.ReadAllLines(Path.Combine(Server.Data, "menu.txt")).Skip(1).ToArray());
+				// a thread or board whose category the menu no longer holds is reported, and the list stays open
+				File.WriteAllLines(Path.Combine(Server.Data, "menu.txt"), File.ReadAllLines(Path.Combine(Server.Data, "menu.txt")).Skip(2).ToArray());
 				form.ViewType = ViewType.Category;
 				App.Click(form, "menuItemUpdate");
 				App.Answer(f =>
 				{
 					FavoriteListForm fav = (FavoriteListForm)f;
 					fav.m_MainList.SelectedIndex = 0;
+					App.Field<MenuItem>(fav, "menuItemOpen").PerformClick();
+					Assert.True(fav.Visible);
+					fav.m_MainList.SelectedIndex = 1;
 					App.Field<MenuItem>(fav, "menuItemOpen").PerformClick();
 					Assert.True(fav.Visible);
 					App.Field<MenuItem>(fav, "menuItemBack").PerformClick();

@@ -501,6 +501,11 @@ namespace Y2
 				// The board is looked up again by category and name, so the stored names must
 				// match the current menu.
 				BoardInfo b = _2chManager.Instance.Menu.GetBoardInfo(fItem.CategoryName, fItem.BoardName);
+				if (b == null)
+				{
+					MainForm.GetInstance().Message = "「"+fItem.Title+"」の板が見つかりません。";
+					return;
+				}
 
 				MainForm.GetInstance().SetView(ViewType.ThreadList, b);
 				this.DialogResult = DialogResult.OK;

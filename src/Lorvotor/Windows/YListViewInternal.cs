@@ -343,12 +343,13 @@ namespace Lorvotor.Windows
             m_VScrollBar.Minimum = display_lines - 1;
             // Example: 10 rows and 50 items give Minimum 9, Maximum 58 and LargeChange 10. The
             // highest reachable value is 58 - 10 + 1 = 49, which puts the top at item 40.
-            // With fewer items than rows Maximum stays at Minimum, so the value below is in range.
+            // With fewer items than rows Maximum stays at Minimum. A top index with no item (a list
+            // just cleared) puts the value at Minimum, so it stays in range.
             m_VScrollBar.Maximum = Math.Max(Items.Count - 1, 0) + display_lines - 1;
             // Setting Value here would raise ValueChanged and scroll a second time. The flag makes
             // the handler ignore it.
             m_fDisableScroll = true;
-            m_VScrollBar.Value = m_TopIndex < 0 ? display_lines - 1 : m_TopIndex + display_lines - 1;
+            m_VScrollBar.Value = m_TopIndex < 0 || m_TopIndex >= Items.Count ? display_lines - 1 : m_TopIndex + display_lines - 1;
             m_fDisableScroll = false;
         }
 

@@ -51,9 +51,11 @@ namespace Lorvotor._2ch
         //----
         public BoardInfo GetBoardInfo(string category, string board)
         {
-            // The first board whose name or key equals board wins. An unknown category throws, and
-            // an unknown board returns null.
-            List<BoardInfo> list = m_BoardTable[category];
+            // The first board whose name or key equals board wins. An unknown category or board
+            // returns null.
+            List<BoardInfo> list;
+            if (!m_BoardTable.TryGetValue(category, out list))
+                return null;
             foreach (BoardInfo info in list)
             {
                 if (info.BoardName == board || info.BoardKey == board)
