@@ -56,15 +56,28 @@ namespace Y2.Tests
 		[Fact]
 		public void ViewMenuChangesFontMarginGridFullScreenAndTheViewKeysStep()
 		{
+			Server.Start();
 			App.Ui(() =>
 			{
-				App.Fresh();
-				MainForm form = App.Start();
+				MainForm form = ThreadTests.StartWithMenu();
 				_2chConfig config = _2chManager.Instance.Config;
 				// opening 設定 readies the font items, however their submenu is opened
 				MenuItem font = App.Field<MenuItem>(form, "menuItemFont");
+
+				// a smaller font keeps a long thread's top post, though its old line lies past the new last line
+				for (int i = 0; i < 25; i++) Server.AddPost("news.2ch.net/newsplus", "1700000000", "長いスレ");
+				ThreadTests.OpenThread(form, _2chManager.Instance.GetThreadInfo(ThreadTests.Board("ニュース", "newsplus"), "1700000000"), 29);
+				Y2chBox thread = ThreadTests.Box(form.ThreadView);
+				config.FontSize = 22;
 				App.Popup(App.Field<MenuItem>(form, "menuItemSetUp"));
 				font.MenuItems[4].PerformClick();
+				App.Key(form, Keys.End);
+				int top = thread.CureResNo;
+				config.FontSize = 7;
+				App.Popup(App.Field<MenuItem>(form, "menuItemSetUp"));
+				font.MenuItems[4].PerformClick();
+				Assert.Equal(top, thread.CureResNo);
+				form.ViewType = ViewType.Category;
 				Assert.Equal(9, config.FontSize);
 				Assert.Equal(9, (int)form.ThreadView.Font.Size);
 				Assert.Equal(9, (int)ThreadTests.List(form.CategoryView).Font.Size);

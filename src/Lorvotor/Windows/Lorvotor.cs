@@ -239,6 +239,8 @@ namespace Lorvotor.Windows {
 			this.Font = f;
 			m_Dat.Update(f, m_Panel.Width);
 			m_ItemHeight = m_Dat.Measure.FontHeight;
+			// The lines are wrapped anew, so the top line is found again from its post, as on a resize.
+			m_Dat.ResToShowLine(m_Internal.Position);
 			m_Internal.UpdateScrollInfo();
 		}
 		//**********************************************
