@@ -84,7 +84,7 @@ namespace Y2
                             {
                                 if (System.IO.Directory.Exists(config.LogPath))
                                 {
-                                    Util.CopyDirectry(config.LogPath, path);
+                                    Util.CopyDirectory(config.LogPath, path);
                                     // The old folder is deleted only when it is the default
                                     // RootPath\log. A folder the user chose stays after copying.
                                     string oldpath = config.RootPath + "\\log";

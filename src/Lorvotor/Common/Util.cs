@@ -177,7 +177,7 @@ namespace Lorvotor.Common
 		/// </summary>
 		/// <param name="src">コピーもとのディレクトリ</param>
 		/// <param name="dst">コピー先のディレクトリ</param>
-		public static void CopyDirectry(string src, string dst)
+		public static void CopyDirectory(string src, string dst)
 		{
 			// A trailing backslash is added so that the file and subfolder names can be joined by
 			// plain concatenation.
@@ -204,9 +204,8 @@ namespace Lorvotor.Common
 			foreach (string file in files)
 			{
 				//ファイル名の取得
-				string dstFile;
 				// Existing files at the destination are overwritten.
-				dstFile = dst + Path.GetFileName(file);
+				string dstFile = dst + Path.GetFileName(file);
 				//ファイルのコピー
 				File.Copy(file, dstFile, true);
 			}
@@ -217,11 +216,10 @@ namespace Lorvotor.Common
 			{
 				// Because src ends with a backslash, the substring is just the child folder name,
 				// for example "C:\a\" and "C:\a\b" give "b".
-				string dstDir;
 				//フルパスから末尾のディレクトリ名を取得
-				dstDir = dst + dir.Substring(src.Length);
+				string dstDir = dst + dir.Substring(src.Length);
 				//ディレクトリのコピー（再帰を使用）
-				CopyDirectry(dir, dstDir);
+				CopyDirectory(dir, dstDir);
 			}
 		}
 		/// <summary>
@@ -432,7 +430,7 @@ namespace Lorvotor.Common
 			return null;
 		}
 
-		public static bool IsInhelitOrImplement(object o, Type t)
+		public static bool IsInheritOrImplement(object o, Type t)
 		{
 			if (o == null) { return false; }
 			// Interfaces are checked only when neither an exact match nor a subclass is found.
@@ -443,7 +441,7 @@ namespace Lorvotor.Common
 			return true;
 		}
 
-		public static bool IsInhelitOrImplement(Type src, Type t)
+		public static bool IsInheritOrImplement(Type src, Type t)
 		{
 			if (src == null) { return false; }
 			if (src == t) { return true; }
@@ -455,12 +453,10 @@ namespace Lorvotor.Common
 
 		public static object CreateInstance(Type t)
 		{
-			ConstructorInfo info = null;
 			// Only a public parameterless constructor is looked up; if there is none, info is null
 			// and Invoke throws.
-			info = t.GetConstructor(new Type[0]);
-			object o = info.Invoke(null);
-			return o;
+			ConstructorInfo info = t.GetConstructor(new Type[0]);
+			return info.Invoke(null);
 		}
 
 		public static Type GetElementType(Type t)
