@@ -102,18 +102,15 @@ namespace Lorvotor.Common
 
     public class FilledItemEnumerator<T> : IEnumerator<T> where T : FilledItemBase, new()
     {
-        // Fields
         private FilledList<T> m_List;
         private int m_Index;
 
-        // Methods
         public FilledItemEnumerator(FilledList<T> list)
         {
             this.m_List = list;
             this.m_Index = -1;
         }
 
-        // Properties
         public T Current
         {
             get { return this.m_List[this.m_Index]; }

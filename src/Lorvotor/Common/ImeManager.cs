@@ -124,7 +124,7 @@ namespace Lorvotor.Common
                 cmpLen = ImmGetCompositionString(hImc, GCS_COMPSTR, null, 0);
                 ImmReleaseContext(c.Handle, hImc);
             }
-            return cmpLen > 0 ? true : false;
+            return cmpLen > 0;
 
         }
 

@@ -78,8 +78,7 @@ namespace Lorvotor.Common
 			try
 			{
 				// A value that doesn't parse is replaced by the default in the table.
-				int val = int.Parse((string)m_Table[key]);
-				return val;
+				return int.Parse((string)m_Table[key]);
 			}
 			catch
 			{

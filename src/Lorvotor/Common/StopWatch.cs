@@ -18,8 +18,7 @@ namespace Lorvotor.Common
             {
                 if (m_StopTime != 0) return m_StopTime - m_StartTime;
 
-                int cur = Environment.TickCount;
-                return cur - m_StartTime;
+                return Environment.TickCount - m_StartTime;
             }
         }
         //----

@@ -587,7 +587,7 @@ namespace Lorvotor.Common
             {
                 char c = (char)i;
                 // Full-width digits '０' to '９' map to '0' to '9'. Every other char maps to itself.
-                if (i >= '０' && i <= '９') c = (char)((int)'0' + (i - '０'));
+                if (i >= '０' && i <= '９') c = (char)('0' + (i - '０'));
 
                 s_CompareCharTable[i] = c;
             }

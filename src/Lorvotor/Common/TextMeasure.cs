@@ -121,8 +121,8 @@ namespace Lorvotor.Common
 		private byte m_FontHeight;
 		private Graphics m_Graphics;
 
-		private IntPtr m_hDc = (IntPtr)0;
-		private IntPtr m_OldObject = (IntPtr)0;
+		private IntPtr m_hDc = IntPtr.Zero;
+		private IntPtr m_OldObject = IntPtr.Zero;
 		private IntPtr m_hFont;
 		private Win32.TEXTMETRIC m_Metric;
 
@@ -195,13 +195,13 @@ namespace Lorvotor.Common
 		private void Init()
 		{
 			m_Ctl.Font = m_Font;
-			m_hDc = (IntPtr)0;
+			m_hDc = IntPtr.Zero;
 			m_hFont = m_Font.ToHfont();
 			m_Graphics = null;
 			
 			CreateDC();
 			Win32.TEXTMETRIC tm;
-			Lorvotor.Windows.Win32.GetTextMetrics(m_hDc, out tm);			
+			Win32.GetTextMetrics(m_hDc, out tm);			
 			ReleaseDC();
 			// The height is kept as the average of ascent and full height, cut to a byte.
 			m_FontHeight = (byte)((tm.tmAscent + tm.tmHeight) / 2);
@@ -297,7 +297,7 @@ namespace Lorvotor.Common
 		/// </summary>
 		private void CreateDC()
 		{
-			if (m_hDc == (IntPtr)0)
+			if (m_hDc == IntPtr.Zero)
 			{
 				m_Graphics = m_Ctl.CreateGraphics();
 				m_hDc = m_Graphics.GetHdc();
@@ -307,12 +307,12 @@ namespace Lorvotor.Common
 
 		private void ReleaseDC()
 		{
-			if (m_hDc != (IntPtr)0)
+			if (m_hDc != IntPtr.Zero)
 			{
 				Win32.SelectObject(m_hDc, m_OldObject);
 				m_Graphics.ReleaseHdc(m_hDc);
-				m_hDc = (IntPtr)0;
-				m_OldObject = (IntPtr)0;
+				m_hDc = IntPtr.Zero;
+				m_OldObject = IntPtr.Zero;
 			}
 			if (m_Graphics != null)
 			{
@@ -355,10 +355,10 @@ namespace Lorvotor.Common
 		/// </summary>
 		public void Dispose()
 		{
-			if (m_hFont != (IntPtr)0)
+			if (m_hFont != IntPtr.Zero)
 			{
 				Win32.DeleteObject(m_hFont);
-				m_hFont = (IntPtr)0;
+				m_hFont = IntPtr.Zero;
 			}
 			m_Ctl.Dispose();
 		}

@@ -64,7 +64,7 @@ namespace Lorvotor.Net
 			//送受信チャンクサイズ
 			int ChunkSize = 32767;
 			//通信中の場合は一度通信を終了
-			if(m_Socket.Connected == true)
+			if(m_Socket.Connected)
 			{
 				// A connected socket cannot be connected again, so it is shut down and replaced
 				// before each request.
@@ -112,9 +112,7 @@ namespace Lorvotor.Net
 		}
 		public HttpResult GetByResult(String path)
 		{
-			String result = Get(path);
-
-			return HttpResult.Parse(result);
+			return HttpResult.Parse(Get(path));
 
 		}
 
