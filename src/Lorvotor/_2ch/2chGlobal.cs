@@ -407,8 +407,7 @@ namespace Lorvotor._2ch {
 		public static ThreadInfo LoadThreadInfo(BoardInfo info, string threadKey) {
 			ThreadInfo thr = null;
 
-			string xmlPath;
-			xmlPath = _2chManager.Instance.Config.LogPath+ "\\" + 
+			string xmlPath = _2chManager.Instance.Config.LogPath+ "\\" + 
 				info.Category + "\\" + info.BoardName + "\\" + threadKey + ".xml";
 
 			if (ExistsFile(xmlPath) && Util.GetFileSize(xmlPath) > 0) {
@@ -472,7 +471,7 @@ namespace Lorvotor._2ch {
 
 			m_Client = new _2chClient();
 			if (old) {
-				m_Client.UserAgent = _2chManager.Instance.MaruUserAgent + " (Monazilla/1.00 (Y2/0.96))";
+				m_Client.UserAgent = _2chManager.Instance.MaruUserAgent + " (" + _2chManager.USER_AGENT + ")";
 				m_Client.Referer = this.OldReferer;
 			}
 			m_Client.DataArrived += handler;

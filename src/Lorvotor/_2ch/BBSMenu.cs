@@ -81,8 +81,7 @@ namespace Lorvotor._2ch
             string path = _2chManager.Instance.Config.LogPath+"\\bbsmenu.html";
             string text = Common.Util.ReadTextFile(path, _2chManager.MS932);
             // LastModified here is the cache file's write time, not the value the server sent.
-            DateTime lastmodified=System.IO.File.GetLastWriteTime(path);
-            this.LastModified = lastmodified;
+            this.LastModified = System.IO.File.GetLastWriteTime(path);
             Parse(text);
         }
         public void Save(string body,DateTime lastModified)
@@ -110,8 +109,7 @@ namespace Lorvotor._2ch
                 {
                     int a = index + BBSMENU_CATEGORY_PREFIX.Length;
                     int b = s.IndexOf(BBSMENU_CATEGORY_SUFFIX, index);
-                    string name = s.Substring(a, b - a);
-                    category = name;
+                    category = s.Substring(a, b - a);
                 }
                 else if (Common.StrUtil.Substring(s, index, BBSMENU_BOARD_PREFIX.Length) == BBSMENU_BOARD_PREFIX)
                 {

@@ -21,7 +21,7 @@ namespace Lorvotor._2ch
             Created,
         }
 
-        static readonly string[] m_Serch2chSortText = new string[]{
+        static readonly string[] m_Search2chSortText = new string[]{
             "SCEND=A&SORT=MODIFIED",
             "SCEND=A&SORT=NPOSTS",
             "SCEND=A&SORT=CREATED"
@@ -107,7 +107,7 @@ namespace Lorvotor._2ch
                 }
                 else
                 {
-                    return Url + "subject.txt";
+                    return Url + _2chManager.SUBJECT_TEXT_NAME;
                 }
             }
         }
@@ -123,11 +123,11 @@ namespace Lorvotor._2ch
                 string file = "";
                 if (IsFind2ch)
                 {
-                    file = _2chManager.Instance.Config.LogPath + "\\Find2ch\\subject.txt";
+                    file = _2chManager.Instance.Config.LogPath + "\\Find2ch\\" + _2chManager.SUBJECT_TEXT_NAME;
                 }
                 else
                 {
-                    file = _2chManager.Instance.Config.LogPath + @"\" + Category + @"\" + BoardName + @"\subject.txt";
+                    file = _2chManager.Instance.Config.LogPath + @"\" + Category + @"\" + BoardName + @"\" + _2chManager.SUBJECT_TEXT_NAME;
                 }
                 return file;
             }
@@ -201,7 +201,7 @@ namespace Lorvotor._2ch
             }
 
             string strEncodedKeyword = HttpUtility.UrlEncode(keyword, enc);
-            string strSortType = m_Serch2chSortText[(int)sortType];
+            string strSortType = m_Search2chSortText[(int)sortType];
 
             string fullUrl = SubjectUrl + string.Format("?TYPE=TITLE&STR={0}&COUNT=50&{1}", strEncodedKeyword, strSortType);
             string strBody = "";
@@ -306,7 +306,7 @@ namespace Lorvotor._2ch
 
         public void RemoveThreadList()
         {
-            string file = _2chManager.Instance.Config.LogPath + @"\" + Category + @"\" + BoardName + @"\subject.txt";
+            string file = _2chManager.Instance.Config.LogPath + @"\" + Category + @"\" + BoardName + @"\" + _2chManager.SUBJECT_TEXT_NAME;
             if (File.Exists(file))
             {
                 File.Delete(file);

@@ -27,7 +27,7 @@ namespace Lorvotor._2ch
 				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(LoginUrl);
 				request.Method = "POST";
 				request.UserAgent = "DOLIB/1.00";
-				request.Headers.Add("X-2ch-UA", "Y2/0.96");
+				request.Headers.Add("X-2ch-UA", "Y2/" + _2chManager.Y2_VERSION);
 				request.ContentType = "application/x-www-form-urlencoded";
 				request.ContentLength = post.Length;
 				using (Stream s = request.GetRequestStream())

@@ -8,8 +8,6 @@ using ICSharpCode.SharpZipLib.GZip;
 using Lorvotor.Common;
 using System.Text;
 
-using MemorySteam = System.IO.MemoryStream;
-
 
 
 
@@ -47,7 +45,7 @@ namespace Lorvotor._2ch
 
 
 		public string Referer = "";
-		public string UserAgent = "Monazilla/1.00 (Y2/0.96)";
+		public string UserAgent = _2chManager.USER_AGENT;
 		#endregion
 
 		#region イベントハンドラ
@@ -216,7 +214,7 @@ namespace Lorvotor._2ch
 				request.UserAgent = UserAgent;
 				
 				// Dates not after the default are treated as unset and send no If-Modified-Since.
-				if ( m_IfModifiedSince > new DateTime(2000,1,1) )
+				if ( m_IfModifiedSince > DefaultDate )
 				{
 					request.IfModifiedSince = m_IfModifiedSince;
 				}

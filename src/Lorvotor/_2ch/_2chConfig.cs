@@ -112,7 +112,7 @@ namespace Lorvotor._2ch
                 // The size is truncated to an integer. A 7.5-point font is stored as 7, so the
                 // next get sees 7.5 != 7 and builds a new 7-point font.
                 this.m_FontSize = (int)value.Size;
-                this.m_FontBold = (value.Style & FontStyle.Bold) == 0 ? false : true;
+                this.m_FontBold = (value.Style & FontStyle.Bold) != 0;
                 this.m_Updated = true;
                 m_Font = value;
             }
@@ -259,44 +259,44 @@ namespace Lorvotor._2ch
 
         public YColor ForeColor
         {
-            get { return (YColor)m_ForeColor; }
-            set { m_ForeColor = (Color)value; }
+            get { return m_ForeColor; }
+            set { m_ForeColor = value; }
         }
 
         public YColor BackColor
         {
-            get { return (YColor)m_BackColor; }
-            set { m_BackColor = (Color)value; }
+            get { return m_BackColor; }
+            set { m_BackColor = value; }
         }
 
         public YColor OddColor
         {
-            get { return (YColor)m_OddColor; }
-            set { m_OddColor = (Color)value; }
+            get { return m_OddColor; }
+            set { m_OddColor = value; }
         }
 
         public YColor SelectedBackColor
         {
-            get { return (YColor)m_SelectedBackColor; }
-            set { m_SelectedBackColor = (Color)value; }
+            get { return m_SelectedBackColor; }
+            set { m_SelectedBackColor = value; }
         }
 
         public YColor SelectedForeColor
         {
-            get { return (YColor)m_SelectedForeColor; }
-            set { m_SelectedForeColor = (Color)value; }
+            get { return m_SelectedForeColor; }
+            set { m_SelectedForeColor = value; }
         }
 
         public YColor LinkColor
         {
-            get { return (YColor)m_LinkColor; }
-            set { m_LinkColor = (Color)value; }
+            get { return m_LinkColor; }
+            set { m_LinkColor = value; }
         }
 
         public YColor HeaderColor
         {
-            get { return (YColor)m_HeaderColor; }
-            set { m_HeaderColor = (Color)value; }
+            get { return m_HeaderColor; }
+            set { m_HeaderColor = value; }
         }
 
         public bool UseGzip

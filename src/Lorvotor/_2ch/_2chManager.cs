@@ -241,9 +241,7 @@ namespace Lorvotor._2ch {
                 if (bi == null)
                     return null;
 
-                ThreadInfo ti = Instance.GetThreadInfo(bi.Category, bi.BoardKey, key);
-
-                return ti;
+                return Instance.GetThreadInfo(bi.Category, bi.BoardKey, key);
             } else {
                 //2ちゃん
                 if (temp.Count >= 5) {
@@ -259,9 +257,7 @@ namespace Lorvotor._2ch {
                     if (bi == null)
                         return null;
 
-                    ThreadInfo ti = Instance.GetThreadInfo(bi.Category, bi.BoardKey, temp[4]);
-
-                    return ti;
+                    return Instance.GetThreadInfo(bi.Category, bi.BoardKey, temp[4]);
                 }
             }
             return null;
@@ -336,7 +332,7 @@ namespace Lorvotor._2ch {
                 List<Keys> kl = m_KeyBind[key];
                 foreach (Keys k in kl) {
                     if (k == data) {
-                        return (_2chFunction)key;
+                        return key;
                     }
                 }
             }
@@ -441,7 +437,7 @@ namespace Lorvotor._2ch {
             }
 
             //3時間セッションキャッシュ方式にする
-            string session_cache_path = this.Config.LogPath + "\\session.txt";
+            string session_cache_path = this.Config.LogPath + "\\" + SESSION_CACHE_NAME;
 
             // A cache file written less than three hours ago is reused unless force is set.
             if (!force && File.Exists(session_cache_path)) {
@@ -494,7 +490,7 @@ namespace Lorvotor._2ch {
         }
 
         private void RemoveMaruSession() {
-            string session_cache_path = this.Config.LogPath + "\\session.txt";
+            string session_cache_path = this.Config.LogPath + "\\" + SESSION_CACHE_NAME;
             if (File.Exists(session_cache_path)) {
                 File.Delete(session_cache_path);
             }
