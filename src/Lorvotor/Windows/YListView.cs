@@ -1,551 +1,570 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;   //Importing the interop services to a lib
-using System.Drawing;
 using System.Windows.Forms;
+using System.Drawing;
 
 using Lorvotor.Common;
 
 namespace Lorvotor.Windows
 {
-	public class YListViewItemCollection : List<YListViewItem>
+	/// <summary>
+	/// Composite control made of an inner list inside an auto-scrolling panel for horizontal
+	/// scrolling, plus a separate vertical scrollbar handed to the inner list. Most properties only
+	/// pass through to the inner list.
+	/// </summary>
+	public class YListView : Control
 	{
-        YListView m_ListView = null;
-        public YListView ListView
-        {
-            get { return m_ListView; }
-            set { m_ListView = value; }
-        }
+		private YListViewInternal m_ListView;
+		private const int defaultSmallChange = 16 * 2;
+		private int m_SmallChange = defaultSmallChange;
+		private Panel m_Panel;
+		private VScrollBar m_VScrollBar;
 
-        /// <summary>
-        /// Items are tied to the view before insertion, so any repaint caused by ItemAdded sees the
-        /// link. The new row is always the last, at Count - 1.
-        /// </summary>
-        public new void Add(YListViewItem item)
+		public int ItemHeight { get { return m_ListView.ItemHeight; } }
+		public YListViewItemCollection Items
 		{
-            item.ListView = this.ListView;
-            base.Add (item);
-
-            if (m_ListView != null)
-            {
-                if (m_ListView.InvokeRequired) {
-                    m_ListView.Invoke(new ItemAddedDelegate(m_ListView.ItemAdded), new object[] { this.Count - 1, 1 });
-                } else {
-                    this.ListView.ItemAdded(this.Count - 1, 1);
-                }
-            }
+			get
+			{
+				return m_ListView.Items;
+			}
+			set
+			{
+				m_ListView.Items = value;
+			}
+		}
+		public Color OddColor
+		{
+			get
+			{
+				return m_ListView.OddColor;
+			}
+			set
+			{
+				m_ListView.OddColor = value;
+			}
+		}
+		public Color SelectedForeColor
+		{
+			get
+			{
+				return m_ListView.SelectedForeColor;
+			}
+			set
+			{
+				m_ListView.SelectedForeColor = value;
+			}
+		}
+		public Color SelectedBackColor
+		{
+			get
+			{
+				return m_ListView.SelectedBackColor;
+			}
+			set
+			{
+				m_ListView.SelectedBackColor = value;
+			}
+		}
+		public int SelectedIndex
+		{
+			get
+			{
+				return m_ListView.SelectedIndex;
+			}
+			set
+			{
+				m_ListView.SelectedIndex = value;
+			}
+		}
+		public int TopIndex
+		{
+			get
+			{
+				return m_ListView.TopIndex;
+			}
+			set
+			{
+				m_ListView.TopIndex = value;
+			}
+		}
+		public YColumnHeaderCollection Columns
+		{
+			get
+			{
+				return m_ListView.Columns;
+			}
+		}
+		public YListViewItem FocusedItem
+		{
+			get
+			{
+				return m_ListView.FocusedItem;
+			}
+			set
+			{
+				m_ListView.FocusedItem = value;
+			}
+		}
+		public int FocusedIndex
+		{
+			get
+			{
+				return m_ListView.FocusedIndex;
+			}
+			set
+			{
+				m_ListView.FocusedIndex = value;
+			}
+		}
+		public bool FullRowSelect
+		{
+			get
+			{
+				return m_ListView.FullRowSelect;
+			}
+			set
+			{
+				m_ListView.FullRowSelect = value;
+			}
+		}
+		public bool GridLines
+		{
+			get
+			{
+				return m_ListView.GridLines;
+			}
+			set
+			{
+				m_ListView.GridLines = value;
+			}
+		}
+		public ColumnHeaderStyle HeaderStyle
+		{
+			get
+			{
+				return m_ListView.HeaderStyle;
+			}
+			set
+			{
+				m_ListView.HeaderStyle = value;
+			}
+		}
+		public YImageList ImageList
+		{
+			get
+			{
+				return m_ListView.ImageList;
+			}
+			set
+			{
+				m_ListView.ImageList = value;
+			}
+		}
+		public bool Scrollable
+		{
+			get
+			{
+				return m_ListView.Scrollable;
+			}
+			set
+			{
+				m_ListView.Scrollable = value;
+			}
+		}
+		public YListViewItem SelectedItem
+		{
+			get
+			{
+				return m_ListView.SelectedItem;
+			}
+			set
+			{
+				m_ListView.SelectedItem = value;
+			}
+		}
+		public YListViewItem TopItem
+		{
+			get
+			{
+				return m_ListView.TopItem;
+			}
+			set
+			{
+				m_ListView.TopItem = value;
+			}
+		}
+		public int DisplayLines
+		{
+			get
+			{
+				return m_ListView.DisplayLines;
+			}
+		}
+		public int LineWidth
+		{
+			get
+			{
+				return m_ListView.LineWidth;
+			}
+		}
+		public int Margine
+		{
+			get
+			{
+				return m_ListView.Margine;
+			}
+			set
+			{
+				m_ListView.Margine = value;
+			}
+		}
+		public override Font Font
+		{
+			get
+			{
+				return m_ListView.Font;
+			}
+			set
+			{
+				m_ListView.Font = value;
+			}
+		}
+		public override Color ForeColor
+		{
+			get
+			{
+				return m_ListView.ForeColor;
+			}
+			set
+			{
+				m_ListView.ForeColor = value;
+			}
+		}
+		public override Color BackColor
+		{
+			get
+			{
+				return m_ListView.BackColor;
+			}
+			set
+			{
+				m_ListView.BackColor = value;
+			}
+		}
+		public bool HScrollBarVisible
+		{
+			get
+			{
+				// Horizontal scrolling is needed exactly when the inner list is wider than the
+				// panel that clips it.
+				return m_ListView.Width > m_Panel.Width;
+			}
 		}
 
-        /// <param name="list">listは要素数を予め備えている必要がある</param>
-        public new void AddRange(IEnumerable<YListViewItem> list)
-        {
-            // Unlike Add, this reads m_ListView without a null check, so a list view must be
-            // attached first.
-            if (m_ListView.InvokeRequired)
-            {
-                m_ListView.Invoke(new AddRangeDelegate(this._AddRange), new object[] { list });
-            }
-            else
-            {
-                this._AddRange(list);
-            }
-        }
+		public int SmallChange
+		{
+			get
+			{
+				return m_SmallChange;
+			}
+			set
+			{
+				m_SmallChange = value;
+			}
+		}
 
-        delegate void AddRangeDelegate(IEnumerable<YListViewItem> list);
-        delegate void ItemAddedDelegate(int index, int count);
+		public event EventHandler ItemClicked;
+		public event EventHandler ItemSelected;
 
-        void _AddRange(IEnumerable<YListViewItem> list)
-        {
-            int count = 0;
-            int orgCount = this.Count;
-            foreach (YListViewItem item in list)
-            {
-                item.ListView = this.ListView;
-                count++;
-            }
-            base.AddRange(list);
+		public YListView()
+		{
+			this.m_ListView = new YListViewInternal(this);
 
-            if (ListView != null)
-            {
-                // The view is told about the new rows only after they are in the list, starting at
-                // the old end. For example, 3 rows added to 10 gives ItemAdded(10, 3).
-                this.ListView.ItemAdded(this.Count - count, count);
-            }
+			m_Panel = new Panel();
+			m_Panel.AutoScroll = true;
 
-            // Filling an empty list selects the first row. This happens even if the added sequence
-            // was empty.
-            if (orgCount == 0)
-            {
-                m_ListView.SelectedIndex = 0;
-            }
-        }
+			m_VScrollBar = new VScrollBar();
+			m_VScrollBar.Visible = false;
+			if(!Util.InDesigner)
+			{
+				// At 96 DPI the scrollbar width is set now. At 192 DPI it is deferred to
+				// m_ListView_HandleCreated, and at other DPIs the default width is kept.
+				int dpix = Win32.GetDeviceCaps((IntPtr)0, Win32.LOGPIXELSX);
+				int width = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
+				if(dpix == 96)
+				{
+					m_VScrollBar.Width = width;
+				}
+			}
+			this.Controls.Add(m_VScrollBar);
+			this.Controls.Add(m_Panel);
+			m_ListView.Location = new Point(0, 0);
+			m_ListView.Height = this.m_Panel.Height;
+			m_ListView.VScrollBar = this.m_VScrollBar;
+			m_ListView.Size = m_Panel.Size;
+			m_Panel.Controls.Add(m_ListView);
 
-        public new void Insert(int index, YListViewItem item)
-        {
-            item.ListView = this.ListView;
-            base.Insert(index, item);
 
-            if (ListView != null)
-            {
-                this.ListView.ItemAdded(index, 1);
-            }
-        }
+			if(!Util.InDesigner)
+			{
+				m_ListView.KeyDown += new KeyEventHandler(m_ListView_KeyDown);
+				m_ListView.ItemClicked += new EventHandler(this.m_ListView_ItemClicked);
+				m_ListView.ItemSelected += new EventHandler(this.m_ListView_ItemSelected);
+				m_ListView.HandleCreated += new EventHandler(m_ListView_HandleCreated);
+				// Detaching the input-method context from all three windows stops an IME
+				// composition from opening while the list has focus.
+				Lorvotor.Common.ImeManager.ImmAssociateContext(this.Handle, (IntPtr)0);
+				Lorvotor.Common.ImeManager.ImmAssociateContext(this.m_Panel.Handle,(IntPtr)0);
+				Lorvotor.Common.ImeManager.ImmAssociateContext(this.m_ListView.Handle,(IntPtr)0);
+			}
 
-        public new void InsertRange(int index, IEnumerable<YListViewItem> list)
-        {
-            int count = 0;
-            foreach(YListViewItem item  in list) 
-            {
-                item.ListView = this.ListView;
-                count++;
-            }
-            base.InsertRange(index, list);
+		}
 
-            if (ListView != null)
-            {
-                this.ListView.ItemAdded(index, count);
-            }
-        }
+		public void Scroll(int lines, bool bSelect, bool bIgnoreBorder)
+		{
+			m_ListView.Scroll(lines, bSelect, bIgnoreBorder);
+		}
 
-        public new void Remove(YListViewItem item)
-        {
-            // The index is taken before removal, because IndexOf returns -1 afterwards. An item
-            // that is not in the list reports ItemRemoved(-1, 1).
-            int index = this.IndexOf(item);
+		public void ScrollHorizontal(bool bRight)
+		{
+			if(!HScrollBarVisible)return;
 
-            base.Remove(item);
-            if (this.ListView != null)
-            {
-                this.ListView.ItemRemoved(index, 1);
-            }
-        }
+			if(bRight)
+			{
+				Point pt = m_Panel.AutoScrollPosition;
+				// AutoScrollPosition reads back negative offsets but is set with positive ones,
+				// hence the sign flips. For example, with a read of -40 and SmallChange 32,
+				// scrolling right sets 72.
+				Point pt2 = new Point(SmallChange-pt.X, -pt.Y);
+				m_Panel.AutoScrollPosition = pt2;
+			}else
+			{
+				Point pt = m_Panel.AutoScrollPosition;
+				Point pt2 = new Point(-pt.X-SmallChange, -pt.Y);
+				m_Panel.AutoScrollPosition = pt2;
+			}
+		}
 
-        public new void RemoveAt(int index)
-        {
-            base.RemoveAt(index);
+		void m_ListView_HandleCreated(object sender, EventArgs e)
+		{
+			if(!Util.InDesigner)
+			{
+				int dpix = Win32.GetDeviceCaps((IntPtr)0, Win32.LOGPIXELSX);
+				int width = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
+				if(dpix == 192)
+				{
+					m_VScrollBar.Width = width;
+				}
+			}
+		}
 
-            if (this.ListView != null)
-            {
-                this.ListView.ItemRemoved(index, 1);
-            }
-        }
+		void m_ListView_ItemClicked(object sender, EventArgs e)
+		{
+			if(ItemClicked != null)
+			{
+				ItemClicked(sender, e);
+			}
+		}
 
-        /// <summary>
-        /// 削除した場合はInvalidate
-        /// </summary>
-        public new int RemoveAll(Predicate<YListViewItem> match)
-        {
-            // Positions of the removed rows are not known here, so the whole view is redrawn
-            // instead of reporting each row.
-            int count = base.RemoveAll(match);
-            if (count > 0 && m_ListView != null)
-            {
-                m_ListView.Invalidate();
-            }
-            return count;
-        }
+		void m_ListView_ItemSelected(object sender, EventArgs e)
+		{
+			if(ItemSelected != null)
+			{
+				ItemSelected(sender, e);
+			}
+		}
 
-        public new void RemoveRange(int index, int count)
-        {
-            base.RemoveRange(index, count);
+		void m_ListView_KeyDown(object sender, KeyEventArgs e)
+		{
+			this.OnKeyDown(e);
+		}
 
-            if (this.ListView != null)
-            {
-                this.ListView.ItemRemoved(index, count);
-            }
-        }
+		protected override void OnResize(EventArgs e)
+		{
+			base.OnResize(e);
+			ResizeInternal();
+		}
+		/// <summary>
+		/// Decides scrollbar visibility and resizes the panel and inner list. Showing one scrollbar
+		/// shrinks the space for content and may make the other necessary, so the checks run in
+		/// order.
+		/// </summary>
+		internal void ResizeInternal()
+		{
+			bool focused = m_ListView.Focused;
+			int hscrw = Win32.GetSystemMetrics(Win32.SM_CYHSCROLL);
+			int vscrw = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
 
-        public new void Clear()
-        {
-            base.Clear();
+			int panelWidth = m_Panel.Width;
+			int panelHegiht = m_Panel.Height;
+			bool hscr = Width < m_ListView.LineWidth;
+			// Content height is one row per item, plus one more row when a header is shown.
+			int c = m_ListView.Items.Count * m_ListView.ItemHeight;
+			if(m_ListView.HeaderStyle != ColumnHeaderStyle.None)
+			{
+				c += m_ListView.ItemHeight;
+			}
+			int tHeight = Height;
+			if(hscr)
+			{
+				tHeight -= hscrw;
+			}
+			bool vscr = tHeight < c;
+			// If a vertical bar appears, the width left over may now force a horizontal bar, which
+			// in turn shrinks the height, so vertical need is computed again.
+			if(vscr && !hscr)
+			{
+				hscr = Width - vscrw < m_ListView.LineWidth;
+				if(hscr)
+				{
+					tHeight -= hscrw;
+				}
+				vscr = tHeight < c;
+			}
+			int vw = Width;
+			if(vscr)
+			{
+				m_VScrollBar.Visible = true;
+				m_VScrollBar.Height = this.Height - (hscr ? hscrw : 0);
+				vw -= vscrw;
+			}else
+			{
+				m_VScrollBar.Visible = false;
+			}
 
-            if (ListView != null)
-            {
-                // From another thread, resize and redraw are queued in this order on the UI thread
-                // and run later, after Clear has returned.
-                if (m_ListView.InvokeRequired)
-                {
-                    m_ListView.BeginInvoke(new NoParamDelegate(m_ListView.ResizeInternal));
-                    m_ListView.BeginInvoke(new NoParamDelegate(m_ListView.Invalidate));
-                }
-                else
-                {
-                    m_ListView.ResizeInternal();
-                    m_ListView.Invalidate();
-                }
-            }
-        }
-    }
+			if(panelHegiht != Height || panelWidth != vw)
+			{
+				m_Panel.Size = new Size(vw, this.Height);
+				Size sz = new Size(vw, tHeight);
+				if(m_ListView.LineWidth > sz.Width)sz.Width = m_ListView.LineWidth;
+				// Setting the size to zero first forces a resize event on the inner list even when
+				// the new size equals the old one.
+				m_ListView.Size = new Size(0, 0);
+				m_ListView.Size = sz;
+			}
 
-    public class YListViewItem
-    {
-        YListViewSubItemCollection m_SubItems = new YListViewSubItemCollection();
-        YListView m_ListView = null;
-        public YListView ListView
-        {
-            get { return m_ListView; }
-            set
-            {
-                m_ListView = value;
-                m_SubItems.ListView = value;
-                m_SubItems.Item = this;
-            }
-        }
+			if(m_ListView.Width != m_ListView.LineWidth)
+			{
+				m_ListView.Width = m_ListView.LineWidth;
+			}
 
-        public List<YListViewSubItem> SubItems
-        {
-            get { return m_SubItems;}
-        }
+			if(hscr)
+			{
+				m_ListView.Height = m_Panel.Height - hscrw;
+			}else
+			{
+				m_ListView.Height = m_Panel.Height;
+			}
 
-        /// <summary>
-        /// The getter expects sub item 0 to exist. The constructor always adds it, and the setters
-        /// create it if it is missing.
-        /// </summary>
-        public string Text
-        {
-            get
-            {
-                return this.SubItems[0].Text;
-            }
-            set
-            {
-                if (SubItems.Count == 0)
-                {
-                    SubItems.Add(new YListViewSubItem());
-                }
-                SubItems[0].Text = value;
-            }
-        }
+			m_ListView.UpdateScrollInfo();
+			// Resizing can take focus away from the inner list, so focus is given back if it held
+			// it before.
+			if(focused)
+			{
+				m_ListView.Focus();
+			}
 
-        public int ImageIndex
-        {
-            get
-            {
-                return SubItems[0].ImageIndex;
-            }
-            set
-            {
-                if (SubItems.Count == 0)
-                {
-                    SubItems.Add(new YListViewSubItem());
-                }
-                SubItems[0].ImageIndex = value;
-            }
-        }
+		}
 
-        public string ImageKey
-        {
-            get
-            {
-                return SubItems[0].ImageKey;
-            }
-            set
-            {
-                if (SubItems.Count == 0)
-                {
-                    SubItems.Add(new YListViewSubItem());
-                }
-                SubItems[0].ImageKey = value;
-            }
-        }
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+		}
 
-        public object Tag
-        {
-            get
-            {
-                return SubItems[0].Tag;
-            }
-            set
-            {
-                if (SubItems.Count == 0)
-                {
-                    SubItems.Add(new YListViewSubItem());
-                }
-                SubItems[0].Tag = value;
-            }
-        }
+		protected override void OnGotFocus(EventArgs e)
+		{
+			base.OnGotFocus(e);
+			m_ListView.Focus();
+		}
 
-        public int Index
-        {
-            get
-            {
-                if (ListView == null)
-                {
-                    return -1;
-                }
-                return ListView.Items.IndexOf(this);
-            }
-        }
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			m_ListView.Focus();
+			base.OnMouseDown(e);
+		}
+		public void AddRange(IEnumerable<YListViewItem> list)
+		{
+			this.Items.AddRange(list);
+		}
+		public override void Refresh()
+		{
+			base.Refresh();
+			ResizeInternal();
+			this.Invalidate();
+		}
+		public void Sort(int sortIndex, IComparer<YListViewItem> comparer)
+		{
+			// An out-of-range column index or a null comparer leaves the list unsorted.
+			if(sortIndex <0 || sortIndex >= this.Columns.Count)return;
+			if(comparer == null)return;
 
-        public Rectangle Bounds
-        {
-            get
-            {
-                int index = this.Index;
-                // Rows outside the visible window from TopIndex to TopIndex + DisplayLines have no
-                // bounds.
-                if (index < 0 || (ListView != null && ListView.TopIndex < 0))
-                {
-                    return Rectangle.Empty;
-                }
-                if (ListView.TopIndex > index ||
-                    index >= ListView.TopIndex + ListView.DisplayLines)
-                {
-                    return Rectangle.Empty;
-                }
-                // For TopIndex 10, index 12 and ItemHeight 20, the row starts 40 pixels below the
-                // client top and spans the full client width.
-                int disp = index - ListView.TopIndex;
-                Rectangle rect = ListView.ClientRectangle;
+			Items.Sort(comparer);
+			this.Refresh();
 
-                Rectangle bounds = new Rectangle(rect.Left, rect.Top + ListView.ItemHeight * disp, rect.Width, ListView.ItemHeight);
-                
-                return bounds;
-            }
-        }
+		}
 
-        public YListViewItem(string text)
-        {
-            SubItems.Add(new YListViewSubItem(text));
-        }
-    }
-
-    public class YListViewSubItemCollection : List<YListViewSubItem>
-    {
-        YListView m_ListView = null;
-        public YListView ListView
-        {
-            get { return m_ListView; }
-            set
-            {
-                m_ListView = value;
-                foreach (YListViewSubItem item in this)
-                {
-                    item.ListView = value;
-                }
-            }
-        }
-
-        YListViewItem m_Item = null;
-        public YListViewItem Item
-        {
-            get
-            {
-                return m_Item;
-            }
-            set 
-            {
-                m_Item = value;
-                foreach (YListViewSubItem item in this)
-                {
-                    item.Item = value;
-                }
-            }
-        }
-
-        /// <summary>
-        /// A sub item takes the collection's current view and owning item. It is updated again
-        /// whenever those are reassigned.
-        /// </summary>
-        public new void Add(YListViewSubItem sub)
-        {
-            sub.ListView = this.ListView;
-            sub.Item = this.Item;
-
-            base.Add(sub);
-        }
-    }
-
-    public class YListViewSubItem
-    {
-        YListView m_ListView = null;
-        public YListView ListView
-        {
-            get { return m_ListView; }
-            set { m_ListView = value; }
-        }
-
-        YListViewItem m_Item = null;
-        public YListViewItem Item
-        {
-            get { return m_Item; }
-            set { m_Item = value; }
-        }
-
-        string m_Text;
-        public string Text
-        {
-            get { return m_Text; }
-            set { m_Text = value; }
-        }
-
-        int m_ImageIndex;
-        /// <summary>
-        /// An index and a key exclude each other. Any non-negative index clears the key.
-        /// </summary>
-        public int ImageIndex
-        {
-            get { return m_ImageIndex; }
-            set
-            {
-                // -1はフィルム無し
-                m_ImageIndex = value;
-                if (m_ImageIndex >= 0)
-                {
-                    m_ImageKey = "";
-                }
-
-                if (ListView != null && Item != null)
-                {
-                    ListView.UpdateItem(Item.Index);
-                }
-            }
-        }
-
-        string m_ImageKey;
-        public string ImageKey
-        {
-            get { return m_ImageKey; }
-            set 
-            {
-                // Null is stored as empty. An empty key resets the index to -1, which refreshes
-                // the row once there and once more below.
-                m_ImageKey = (value == null ? string.Empty : value);
-                if (m_ImageKey == string.Empty)
-                {
-                    ImageIndex = -1;
-                }
-
-                if (ListView != null && Item != null)
-                {
-                    ListView.UpdateItem(Item.Index);
-                }
-            }
-        }
-
-        Color m_BackColor;
-        public Color BackColor
-        {
-            get
-            {
-                return m_BackColor;
-            }
-            set
-            {
-                m_BackColor = value;
-            }
-        }
-
-        Color m_ForeColor;
-        public Color ForeColor
-        {
-            get
-            {
-                return m_ForeColor;
-            }
-            set
-            {
-                m_ForeColor = value;
-            }
-        }
-
-        /// <summary>
-        /// A sub item's bounds are its row's bounds, shifted by its column's offset and narrowed to
-        /// that column's width. They are empty if the row is hidden or there is no such column.
-        /// </summary>
-        public Rectangle Bounds
-        {
-            get
-            {
-                if (Item == null)
-                {
-                    return Rectangle.Empty;
-                }
-
-                Rectangle rect = Item.Bounds;
-                if (rect.IsEmpty)
-                {
-                    return rect;
-                }
-
-                YColumnHeader col = Column;
-                if (col == null)
-                {
-                    return Rectangle.Empty;
-                }
-
-                int index = ColumnIndex;
-                
-                Rectangle bounds = new Rectangle(rect.Left + Column.GetOffset(), rect.Top, Column.Width, rect.Height);
-
-                return bounds;
-            }
-        }
-
-        public YListViewSubItem() : this("", -1)
-        {
-        }
-
-        public YListViewSubItem(string text) : this(text, -1) 
-        {
-        }
-
-        public YListViewSubItem(string text, int imageIndex)
-        {
-            m_Text = text;
-            m_ImageIndex = imageIndex;
-            m_BackColor = Color.White;
-            m_ForeColor = Color.Black;
-        }
-
-        YColumnHeader m_Column = null;
-        public YColumnHeader Column
-        {
-            get
-            {
-                if (ListView == null || Item == null)
-                {
-                    return null;
-                }
-                int index = ColumnIndex;
-                if (index < 0)
-                {
-                    return null;
-                }
-                if (index >= ListView.Columns.Count)
-                {
-                    return null;
-                }
-                return ListView.Columns[ColumnIndex];
-            }
-        }
-
-        /// <summary>
-        /// This is the position in the owning item's sub items, so inserting a sub item shifts the
-        /// column of every sub item after it.
-        /// </summary>
-        public int ColumnIndex
-        {
-            get
-            {
-                if (Item == null)
-                {
-                    return -1;
-                }
-                return Item.SubItems.IndexOf(this);
-            }
-        }
-
-        object m_Tag;
-        public object Tag
-        {
-            get { return m_Tag; }
-            set { m_Tag = value; }
-        }
-    }
-
-    public class YImageList
-    {
-    }
+		public void UpdateAllItems()
+		{
+			List<int> invalidItemIndexes = new List<int>();
+			// Only the rows currently on screen are refreshed, stopping at the item count.
+			for (int i = TopIndex; i < TopIndex + DisplayLines; i++)
+			{
+				if (i >= Items.Count)
+					break;
+				invalidItemIndexes.Add(i);
+			}
+			if (invalidItemIndexes.Count > 0)
+				UpdateItem(invalidItemIndexes.ToArray());
+		}
+		public void UpdateItem(params int[] indexes)
+		{
+			m_ListView.UpdateItem(indexes);
+		}
+		public bool IsVIsible(int index)
+		{
+			return m_ListView.IsVisible(index);
+		}
+		public void BeginUpdate()
+		{
+			// Begin/EndUpdate can be called from other threads and are marshalled to the control's
+			// UI thread.
+			if(m_ListView.InvokeRequired)
+			{
+				m_ListView.Invoke(new NoParamDelegate(m_ListView.BeginUpdate));
+			}else
+			{
+				m_ListView.BeginUpdate();
+			}
+		}
+		public void EndUpdate()
+		{
+			if(m_ListView.InvokeRequired)
+			{
+				m_ListView.Invoke(new NoParamDelegate(m_ListView.EndUpdate));
+			}else
+			{
+				m_ListView.EndUpdate();
+			}
+		}
+		public YListViewItem GetItemAt(Point p)
+		{
+			return m_ListView.GetItemAt(p);
+		}
+		public void EnsureVisible(int index)
+		{
+			m_ListView.EnsureVisible(index);
+		}
+		public void FitColumn(params int[] indexes)
+		{
+			m_ListView.FitColumn(indexes);
+		}
+		internal void ItemAdded(int index, int count)
+		{
+			m_ListView.ItemAdded(index, count);
+		}
+		internal void ItemRemoved(int index, int count)
+		{
+			m_ListView.ItemRemoved(index, count);
+		}
+	}
 }
