@@ -47,7 +47,7 @@ namespace Y2.Tests
 				Y2chBox thread = ThreadTests.Box(form.ThreadView);
 				App.Key(form, Keys.OemQuestion);
 				box.Text = "三行目";
-				Assert.Equal(3, thread.CureResNo);
+				Assert.Equal(3, thread.CurResNo);
 				Assert.Contains(thread.Dat.GetShowLine(thread.TopLine), w => w.Text.Contains("三行目"));
 				App.Exit(form);
 			});
@@ -72,11 +72,11 @@ namespace Y2.Tests
 				App.Popup(App.Field<MenuItem>(form, "menuItemSetUp"));
 				font.MenuItems[4].PerformClick();
 				App.Key(form, Keys.End);
-				int top = thread.CureResNo;
+				int top = thread.CurResNo;
 				config.FontSize = 7;
 				App.Popup(App.Field<MenuItem>(form, "menuItemSetUp"));
 				font.MenuItems[4].PerformClick();
-				Assert.Equal(top, thread.CureResNo);
+				Assert.Equal(top, thread.CurResNo);
 				form.ViewType = ViewType.Category;
 				Assert.Equal(9, config.FontSize);
 				Assert.Equal(9, (int)form.ThreadView.Font.Size);

@@ -37,20 +37,20 @@ namespace Y2.Tests
 				Y2chBox box = ThreadTests.Box(form.ThreadView);
 				ThreadTests.OpenThread(form, _2chManager.Instance.GetThreadInfo(ThreadTests.Board("ニュース", "newsplus"), "1700000900"), 250);
 				App.Key(form, Keys.End);
-				Assert.Equal(250, box.CureResNo);
+				Assert.Equal(250, box.CurResNo);
 				App.Key(form, Keys.Home);
-				Assert.Equal(1, box.CureResNo);
+				Assert.Equal(1, box.CurResNo);
 				App.Key(form, Keys.Right);
 				App.Key(form, Keys.OemPeriod);
-				Assert.Equal(3, box.CureResNo);
+				Assert.Equal(3, box.CurResNo);
 				App.Key(form, Keys.Left);
-				Assert.Equal(2, box.CureResNo);
+				Assert.Equal(2, box.CurResNo);
 				App.Key(form, Keys.Oemcomma);
-				Assert.Equal(1, box.CureResNo);
+				Assert.Equal(1, box.CurResNo);
 				App.Key(form, Keys.OemCloseBrackets);
-				Assert.Equal(101, box.CureResNo);
+				Assert.Equal(101, box.CurResNo);
 				App.Key(form, Keys.OemOpenBrackets);
-				Assert.Equal(1, box.CureResNo);
+				Assert.Equal(1, box.CurResNo);
 				App.Key(form, Keys.PageDown);
 				Assert.Equal(box.DisplayLines - 1, box.TopLine);
 				// the bar's value is the bottom line in view, also after a repaint

@@ -39,9 +39,9 @@ namespace Y2.Tests
 				// an anchor jumps to its post and AnchorBack returns
 				SelectWord(form, box, Y2WordType.Anchor, ">>2");
 				App.Key(form, Keys.Return);
-				Assert.Equal(2, box.CureResNo);
+				Assert.Equal(2, box.CurResNo);
 				App.Key(form, Keys.Back);
-				Assert.Equal(3, box.CureResNo);
+				Assert.Equal(3, box.CurResNo);
 
 				// a post number offers the replies to it
 				box.JumpRes(1);
@@ -88,7 +88,7 @@ namespace Y2.Tests
 				App.Pump();
 				Assert.Equal("1700000000", view.Info.ThreadKey);
 				Assert.Equal(4, box.Dat.MaxResNo);
-				Assert.Equal(left, box.CureResNo);
+				Assert.Equal(left, box.CurResNo);
 
 				// ログ削除 removes the log and clears the view
 				App.Click(form, "menuItemRemoveLog");

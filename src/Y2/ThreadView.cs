@@ -679,7 +679,7 @@ namespace Y2 {
 				}
 			}
 			// A missing or non-positive post number means the post at the current position.
-			if (resNo < 1) resNo = m_TextBox.CureResNo;
+			if (resNo < 1) resNo = m_TextBox.CurResNo;
 			m_ResWriteForm.Text = "『" + m_Info.Title + "』に書込!";
 			switch (arg) {
 				case 1:
@@ -721,7 +721,7 @@ namespace Y2 {
 		/// 現在位置のﾚｽをｺﾋﾟｰ
 		/// </summary>
 		public override void OnCopy() {
-			int resNo = m_TextBox.CureResNo;
+			int resNo = m_TextBox.CurResNo;
 			if (resNo <= 0) return;
 			string text = GetResCopyText(resNo);
 			if (!String.IsNullOrEmpty(text)) {

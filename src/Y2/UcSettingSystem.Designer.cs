@@ -47,7 +47,7 @@ namespace Y2
 			// 
 			// fileSelectControl1
 			// 
-			this.fileSelectControl1.IsForlder = true;
+			this.fileSelectControl1.IsFolder = true;
 			this.fileSelectControl1.Location = new System.Drawing.Point(90, 0);
 			this.fileSelectControl1.Name = "fileSelectControl1";
 			this.fileSelectControl1.Size = new System.Drawing.Size(60, 22);
@@ -62,7 +62,7 @@ namespace Y2
 			// 
 			// numericBox2
 			// 
-			this.numericBox2.DecimalPlacies = 0;
+			this.numericBox2.DecimalPlaces = 0;
 			this.numericBox2.DisableUpDown = false;
 			this.numericBox2.Increment = new decimal(new int[] {
             1,
@@ -121,7 +121,7 @@ namespace Y2
 			// 
 			// numericBox5
 			// 
-			this.numericBox5.DecimalPlacies = 0;
+			this.numericBox5.DecimalPlaces = 0;
 			this.numericBox5.DisableUpDown = false;
 			this.numericBox5.Increment = new decimal(new int[] {
             1,

@@ -62,11 +62,11 @@ namespace Lorvotor.Windows
             this.ResumeLayout(false);
         }
 
-        bool m_IsForlder = false;
-        public bool IsForlder
+        bool m_IsFolder = false;
+        public bool IsFolder
         {
-            get { return m_IsForlder; }
-            set { m_IsForlder = value; }
+            get { return m_IsFolder; }
+            set { m_IsFolder = value; }
         }
 
         public override Font Font
@@ -113,9 +113,9 @@ namespace Lorvotor.Windows
 
         private void button1_Click(object sender, EventArgs e)
         {
-            // IsForlder chooses a folder browser instead of a file dialog. The current text is the
+            // IsFolder chooses a folder browser instead of a file dialog. The current text is the
             // starting selection, and the text changes only on OK.
-            if (IsForlder)
+            if (IsFolder)
             {
                 SmartPDA.Windows.Forms.FolderBrowserDialog dlg = new SmartPDA.Windows.Forms.FolderBrowserDialog();
                 dlg.SelectedPath = this.Path;

@@ -16,7 +16,7 @@ namespace Lorvotor.Windows {
         [DllImport("lorvotor32.dll", EntryPoint = "RenderCmd", CharSet = CharSet.Unicode, SetLastError = true)]
         public static extern int RenderCmd(IntPtr hdc, int count, [In, Out] DrawInfo[] list);
 
-        public IntPtr m_hDC = (IntPtr)0;
+        public IntPtr m_hDC = IntPtr.Zero;
         private IntPtr m_Font = IntPtr.Zero;
         private Color m_BkColor = Color.Empty;
         private Color m_TextColor = Color.Empty;
@@ -40,23 +40,23 @@ namespace Lorvotor.Windows {
         private void InitDC() {
             // Calling this again releases the earlier DC first, so only one HDC is taken from
             // m_Graphics at a time.
-            if (m_hDC != (IntPtr)0) {
+            if (m_hDC != IntPtr.Zero) {
                 ReleaseDC();
             }
             m_hDC = m_Graphics.GetHdc();
         }
 
         private void ReleaseDC() {
-            if (m_hDC == (IntPtr)0) {
+            if (m_hDC == IntPtr.Zero) {
                 return;
             }
             foreach (IntPtr f in m_FontList.Values) {
-                if (f != (IntPtr)0) {
+                if (f != IntPtr.Zero) {
                     Win32.DeleteObject(f);
                 }
             }
             m_Graphics.ReleaseHdc(m_hDC);
-            m_hDC = (IntPtr)0;
+            m_hDC = IntPtr.Zero;
         }
 
         #region IDisposable メンバ

@@ -33,7 +33,7 @@ namespace Lorvotor.Windows {
 		private Color m_HeaderColor = Color.Green;
 		private Color m_LinkColor = Color.Blue;
 		private Color m_SelectedBackColor = Color.LightGray;
-		private bool m_Initialyzed;
+		private bool m_Initialized;
 		private int m_ItemHeight;
 
 		//------
@@ -108,7 +108,7 @@ namespace Lorvotor.Windows {
 			get { return m_SelectedBackColor; }
 			set { m_SelectedBackColor = value; }
 		}
-		public int CureResNo {
+		public int CurResNo {
 			get{ return m_Internal.Position.ResNo; }
 		}
 		public Y2chSelectedInfo SelectedInfo {
@@ -137,10 +137,10 @@ namespace Lorvotor.Windows {
 			if(!Lorvotor.Common.Util.InDesigner){
 				// Scroll bar width is only taken from the system metric when the screen reports 96
 				// logical pixels per inch; at other settings the default width is kept.
-				int lfHeight = Win32.GetDeviceCaps(new IntPtr(0), 88);
-				int lfWidth  = Win32.GetSystemMetrics(2);
-				if(lfHeight == 96){
-					m_VScrollBar.Width = lfWidth;
+				int dpix = Win32.GetDeviceCaps(IntPtr.Zero, Win32.LOGPIXELSX);
+				int width = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
+				if(dpix == 96){
+					m_VScrollBar.Width = width;
 				}
 			}
 			// 親子関係
@@ -162,7 +162,7 @@ namespace Lorvotor.Windows {
 			HandleCreated += new EventHandler(Y2chBox_HandleCreated);
 			// OnResize returns early until this is set, so layout runs only after every child
 			// control and the dat exist.
-			this.m_Initialyzed = true;
+			this.m_Initialized = true;
 			// サイズ調整
 			OnResize(new System.EventArgs());
 		}
@@ -176,10 +176,10 @@ namespace Lorvotor.Windows {
 		/// </summary>
 		private void Y2chBox_HandleCreated(object sender, EventArgs e) {
 			if(!Lorvotor.Common.Util.InDesigner){
-				int lfHeight = Win32.GetDeviceCaps(new IntPtr(0), 88);
-				int lfWidth  = Win32.GetSystemMetrics(2);
-				if(lfHeight == 96){
-					m_VScrollBar.Width = lfWidth;
+				int dpix = Win32.GetDeviceCaps(IntPtr.Zero, Win32.LOGPIXELSX);
+				int width = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
+				if(dpix == 96){
+					m_VScrollBar.Width = width;
 				}
 			}
 		}
@@ -445,7 +445,7 @@ namespace Lorvotor.Windows {
 		//-----------------
 		protected override void OnResize(EventArgs e){
 			base.OnResize(e);
-			if(!m_Initialyzed){return;}
+			if(!m_Initialized){return;}
 
 			TextMeasure measure = TextMeasure.GetMeasure(Font);
 

@@ -233,8 +233,7 @@ namespace Lorvotor.Windows
 				Win32.BitBlt(p.m_hDC, r.Left, rc.Top, r.Width, r.Height, p.m_hDC, r.Left, r.Top, (uint)Rop.SRCCOPY);
 				// One row more than the n new rows is repainted, which covers the partly visible
 				// row that was copied from the old bottom.
-				int qq = dispLines - n - 1;
-				for(int i=qq; i<dispLines; i++){
+				for(int i=dispLines - n - 1; i<dispLines; i++){
 					this.PaintLine(p, this.TopShowLine + i, i, false);
 				}
 			}else if(m_OldTopShowLine > this.TopShowLine){
@@ -252,8 +251,7 @@ namespace Lorvotor.Windows
 				// The partial bottom row is copied along, so the remainder height also moves down.
 				r.Height += rc.Height % ItemHeight;
 				Win32.BitBlt(p.m_hDC, r.Left, rc.Top + n * ItemHeight, r.Width, r.Height, p.m_hDC, r.Left, r.Top, (uint)Rop.SRCCOPY);
-				int qq = n;
-				for(int i=0; i<qq; i++){
+				for(int i=0; i<n; i++){
 					this.PaintLine(p, this.TopShowLine + i, i, false);
 				}
 			}
@@ -331,7 +329,7 @@ namespace Lorvotor.Windows
 			for(int i=0; i<count; i++){
 				int j = line + i;
 				if(j >= this.TopShowLine && j < this.TopShowLine + this.DisplayLines){
-					this.PaintLine(p, (int)j, (int)(j - this.TopShowLine), true);
+					this.PaintLine(p, j, j - this.TopShowLine, true);
 				}
 			}
 			p.Dispose();

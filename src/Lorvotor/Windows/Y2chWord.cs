@@ -31,7 +31,7 @@ namespace Lorvotor.Windows
 
 		#endregion
 
-		#region Properities
+		#region Properties
 
 		public Y2chLine Line
 		{
@@ -166,8 +166,7 @@ namespace Lorvotor.Windows
 				throw new IndexOutOfRangeException();
 			}
 
-			Pair p = new Pair(line1, line2 - line1 + 1);
-			return p;
+			return new Pair(line1, line2 - line1 + 1);
 		}
 	}
 }

@@ -318,8 +318,7 @@ namespace Lorvotor.Windows
 					break;
 			}
 			if (y < 0) { y = 0; }
-			Point ret = new Point(x, y);
-			return ret;
+			return new Point(x, y);
 		}
 
 		private Color GetTransColor(Image image)

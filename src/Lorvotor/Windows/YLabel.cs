@@ -155,7 +155,7 @@ namespace Lorvotor.Windows {
 
 			if (WordWrap == false) { // 改行無し1行表示
 				// コントロールの文字列の描画サイズを取得
-				Size size = new Size(tm.MeasureString(Text), (int)tm.FontHeight);
+				Size size = new Size(tm.MeasureString(Text), tm.FontHeight);
 
 				//位置調整パラメータ
 				uint hVert = 0;
@@ -189,7 +189,7 @@ namespace Lorvotor.Windows {
 				do {
 					// Each line is one font height tall; the last line is clipped to the client
 					// area.
-					bgRect = new Rectangle(rect.Left, rect.Top + startHigh * tm.FontHeight, rect.Width, (int)tm.FontHeight);
+					bgRect = new Rectangle(rect.Left, rect.Top + startHigh * tm.FontHeight, rect.Width, tm.FontHeight);
 					if (bgRect.Bottom > rect.Bottom) {
 						bgRect.Height -= (bgRect.Bottom - rect.Bottom);
 					}

@@ -289,7 +289,7 @@ namespace Lorvotor.Windows
 			{
 				// At 96 DPI the scrollbar width is set now. At 192 DPI it is deferred to
 				// m_ListView_HandleCreated, and at other DPIs the default width is kept.
-				int dpix = Win32.GetDeviceCaps((IntPtr)0, Win32.LOGPIXELSX);
+				int dpix = Win32.GetDeviceCaps(IntPtr.Zero, Win32.LOGPIXELSX);
 				int width = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
 				if(dpix == 96)
 				{
@@ -313,9 +313,9 @@ namespace Lorvotor.Windows
 				m_ListView.HandleCreated += new EventHandler(m_ListView_HandleCreated);
 				// Detaching the input-method context from all three windows stops an IME
 				// composition from opening while the list has focus.
-				Lorvotor.Common.ImeManager.ImmAssociateContext(this.Handle, (IntPtr)0);
-				Lorvotor.Common.ImeManager.ImmAssociateContext(this.m_Panel.Handle,(IntPtr)0);
-				Lorvotor.Common.ImeManager.ImmAssociateContext(this.m_ListView.Handle,(IntPtr)0);
+				Lorvotor.Common.ImeManager.ImmAssociateContext(this.Handle, IntPtr.Zero);
+				Lorvotor.Common.ImeManager.ImmAssociateContext(this.m_Panel.Handle,IntPtr.Zero);
+				Lorvotor.Common.ImeManager.ImmAssociateContext(this.m_ListView.Handle,IntPtr.Zero);
 			}
 
 		}
@@ -349,7 +349,7 @@ namespace Lorvotor.Windows
 		{
 			if(!Util.InDesigner)
 			{
-				int dpix = Win32.GetDeviceCaps((IntPtr)0, Win32.LOGPIXELSX);
+				int dpix = Win32.GetDeviceCaps(IntPtr.Zero, Win32.LOGPIXELSX);
 				int width = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
 				if(dpix == 192)
 				{
@@ -396,7 +396,7 @@ namespace Lorvotor.Windows
 			int vscrw = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
 
 			int panelWidth = m_Panel.Width;
-			int panelHegiht = m_Panel.Height;
+			int panelHeight = m_Panel.Height;
 			bool hscr = Width < m_ListView.LineWidth;
 			// Content height is one row per item, plus one more row when a header is shown.
 			int c = m_ListView.Items.Count * m_ListView.ItemHeight;
@@ -432,7 +432,7 @@ namespace Lorvotor.Windows
 				m_VScrollBar.Visible = false;
 			}
 
-			if(panelHegiht != Height || panelWidth != vw)
+			if(panelHeight != Height || panelWidth != vw)
 			{
 				m_Panel.Size = new Size(vw, this.Height);
 				Size sz = new Size(vw, tHeight);
@@ -520,7 +520,7 @@ namespace Lorvotor.Windows
 		{
 			m_ListView.UpdateItem(indexes);
 		}
-		public bool IsVIsible(int index)
+		public bool IsVisible(int index)
 		{
 			return m_ListView.IsVisible(index);
 		}

@@ -686,7 +686,7 @@ namespace Lorvotor.Windows
                     top += ItemHeight;
 
                 Rectangle r = new Rectangle(this.ClientRectangle.Left, top + move_lines * ItemHeight, this.ClientRectangle.Width, (lines - move_lines) * ItemHeight);
-                Win32.BitBlt(hDC, r.Left, top, r.Width, r.Height, hDC, r.Left, r.Top, 0x00CC0020/*SRC_COPY*/);
+                Win32.BitBlt(hDC, r.Left, top, r.Width, r.Height, hDC, r.Left, r.Top, (uint)Rop.SRCCOPY);
 
                 // This is the first item that had no pixels on screen before the scroll.
                 int nOldEnd = m_TopIndex + lines - move_lines;
@@ -717,7 +717,7 @@ namespace Lorvotor.Windows
                 Rectangle r = new Rectangle(this.ClientRectangle.Left, top, this.ClientRectangle.Width, (lines - move_lines) * ItemHeight);
                 // Here the copy goes downward and the rows opened at the top, m_TopIndex up to
                 // nEnd - 1, are repainted.
-                Win32.BitBlt(hDC, r.Left, top + move_lines * ItemHeight, r.Width, r.Height, hDC, r.Left, r.Top, 0x00CC0020/*SRC_COPY*/);
+                Win32.BitBlt(hDC, r.Left, top + move_lines * ItemHeight, r.Width, r.Height, hDC, r.Left, r.Top, (uint)Rop.SRCCOPY);
 
                 int nEnd = m_TopIndex + move_lines;
                 // 空いた個所を再描画

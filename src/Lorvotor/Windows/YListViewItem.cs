@@ -299,9 +299,7 @@ namespace Lorvotor.Windows
                 int disp = index - ListView.TopIndex;
                 Rectangle rect = ListView.ClientRectangle;
 
-                Rectangle bounds = new Rectangle(rect.Left, rect.Top + ListView.ItemHeight * disp, rect.Width, ListView.ItemHeight);
-                
-                return bounds;
+                return new Rectangle(rect.Left, rect.Top + ListView.ItemHeight * disp, rect.Width, ListView.ItemHeight);
             }
         }
 
@@ -475,11 +473,7 @@ namespace Lorvotor.Windows
                     return Rectangle.Empty;
                 }
 
-                int index = ColumnIndex;
-                
-                Rectangle bounds = new Rectangle(rect.Left + Column.GetOffset(), rect.Top, Column.Width, rect.Height);
-
-                return bounds;
+                return new Rectangle(rect.Left + col.GetOffset(), rect.Top, col.Width, rect.Height);
             }
         }
 

@@ -13,7 +13,7 @@ namespace Lorvotor.Windows
 		private decimal m_Maximum = 100;
 		private decimal m_Minimum = 0;
 		private decimal m_Increment = 1;
-		private int m_DecimalPlacies = 0;
+		private int m_DecimalPlaces = 0;
 		private decimal m_OldValue = 0;
 
 		public decimal Value
@@ -23,8 +23,7 @@ namespace Lorvotor.Windows
 			{
 				try
 				{
-					decimal d = decimal.Parse(Text);
-					return d;
+					return decimal.Parse(Text);
 				}
 				catch(Exception)
 				{
@@ -39,7 +38,7 @@ namespace Lorvotor.Windows
 				decimal oldv = Value;
 				value = Math.Max(value, m_Minimum);
 				value = Math.Min(value, m_Maximum);
-				value = Decimal.Round(value, m_DecimalPlacies);
+				value = Decimal.Round(value, m_DecimalPlaces);
 				if (oldv != value)
 				{
 					Text = value.ToString();
@@ -54,7 +53,7 @@ namespace Lorvotor.Windows
 			set
 			{
 				// Maximum is kept at or above Minimum, and Value is pulled down to fit.
-				m_Maximum = Decimal.Round(value, m_DecimalPlacies);
+				m_Maximum = Decimal.Round(value, m_DecimalPlaces);
 				if(m_Maximum < m_Minimum)
 				{
 					m_Maximum = m_Minimum;
@@ -70,7 +69,7 @@ namespace Lorvotor.Windows
 			get{return m_Minimum;}
 			set
 			{
-				m_Minimum = Decimal.Round(value, m_DecimalPlacies);
+				m_Minimum = Decimal.Round(value, m_DecimalPlaces);
 				if(m_Maximum < m_Minimum)
 				{
 					m_Minimum = m_Maximum;
@@ -86,12 +85,12 @@ namespace Lorvotor.Windows
 			get{return m_Increment;}
 			set{m_Increment = value;}
 		}
-		public int DecimalPlacies
+		public int DecimalPlaces
 		{
-			get{return m_DecimalPlacies;}
+			get{return m_DecimalPlaces;}
 			set
 			{
-				m_DecimalPlacies = value;
+				m_DecimalPlaces = value;
 				// Reassigning each bound re-rounds it to the new number of decimal places.
 				Maximum = Maximum;
 				Minimum = Minimum;
@@ -154,7 +153,7 @@ namespace Lorvotor.Windows
 			switch (e.KeyCode)
 			{
 				case Keys.Decimal:
-					if (m_DecimalPlacies <= 0)
+					if (m_DecimalPlaces <= 0)
 					{
 						return;
 					}
@@ -201,7 +200,7 @@ namespace Lorvotor.Windows
 				case Keys.D9:
 					base.OnKeyDown (e);
 					return;
-				// Any other key is swallowed, including '.' when DecimalPlacies is 0.
+				// Any other key is swallowed, including '.' when DecimalPlaces is 0.
 				default:
 					e.Handled = true;
 					return;
@@ -224,7 +223,7 @@ namespace Lorvotor.Windows
 			try
 			{
 				decimal val = decimal.Parse(Text);
-				if(val > m_Maximum || val < m_Minimum || Decimal.Round(val, m_DecimalPlacies) != val)
+				if(val > m_Maximum || val < m_Minimum || Decimal.Round(val, m_DecimalPlaces) != val)
 				{
 					notify = true;
 				}
@@ -255,7 +254,7 @@ namespace Lorvotor.Windows
 		private string Trim(string p)
 		{
 			string buf = "0123456789";
-			if (m_DecimalPlacies > 0) buf += ".";
+			if (m_DecimalPlaces > 0) buf += ".";
 			if (m_Minimum < 0) buf += "-";
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			foreach (char c in p)

@@ -444,7 +444,7 @@ namespace belnoro.Windows.Uc
             // 
             // numericUpDownBlue
             // 
-            this.numericUpDownBlue.DecimalPlacies = 0;
+            this.numericUpDownBlue.DecimalPlaces = 0;
             this.numericUpDownBlue.Font = new System.Drawing.Font("Segoe Condensed", 6F, System.Drawing.FontStyle.Regular);
             this.numericUpDownBlue.Increment = new decimal(new int[] { 1, 0, 0, 0 });
             this.numericUpDownBlue.Location = new System.Drawing.Point(150, 48);
@@ -457,7 +457,7 @@ namespace belnoro.Windows.Uc
             // 
             // numericUpDownGreen
             // 
-            this.numericUpDownGreen.DecimalPlacies = 0;
+            this.numericUpDownGreen.DecimalPlaces = 0;
             this.numericUpDownGreen.Font = new System.Drawing.Font("Segoe Condensed", 6F, System.Drawing.FontStyle.Regular);
             this.numericUpDownGreen.Increment = new decimal(new int[] { 1, 0, 0, 0 });
             this.numericUpDownGreen.Location = new System.Drawing.Point(150, 26);
@@ -470,7 +470,7 @@ namespace belnoro.Windows.Uc
             // 
             // numericUpDownRed
             // 
-            this.numericUpDownRed.DecimalPlacies = 0;
+            this.numericUpDownRed.DecimalPlaces = 0;
             this.numericUpDownRed.Font = new System.Drawing.Font("Segoe Condensed", 6F, System.Drawing.FontStyle.Regular);
             this.numericUpDownRed.Increment = new decimal(new int[] { 1, 0, 0, 0 });
             this.numericUpDownRed.Location = new System.Drawing.Point(150, 4);
