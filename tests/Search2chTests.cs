@@ -36,12 +36,12 @@ namespace Y2.Tests
 				// no hit: the dialog stays open on the keyword
 				string info = null;
 				App.Answer(Search("ないない", 0, f => { info = App.Field<YLabel>(f, "labelInfo").Text; f.DialogResult = DialogResult.Cancel; }));
-				App.Click(form, "menuItemSeach2ch");
+				App.Click(form, "menuItemSearch2ch");
 				Assert.Equal("検索終了 件数:0", info);
 				Assert.Equal(ViewType.Category, form.ViewType);
 
 				App.Answer(Search("スレ", 1));
-				App.Click(form, "menuItemSeach2ch");
+				App.Click(form, "menuItemSearch2ch");
 				Assert.Contains(Server.Log.ToArray(), l => l.Contains("SORT=NPOSTS"));
 				Assert.Equal(ViewType.ThreadList, form.ViewType);
 				string[] byPosts = list.Items.Select(i => i.SubItems[1].Text).ToArray();
@@ -49,7 +49,7 @@ namespace Y2.Tests
 				Assert.Equal("S22HT | [モバイル]携帯で2chを見るスレ", App.Message(form));
 
 				App.Answer(Search("スレ", 2));
-				App.Click(form, "menuItemSeach2ch");
+				App.Click(form, "menuItemSearch2ch");
 				Assert.Contains(Server.Log.ToArray(), l => l.Contains("SORT=CREATED"));
 				Assert.Equal("【速報】テストのスレ", list.Items[0].SubItems[1].Text);
 

@@ -28,7 +28,7 @@ namespace Y2
 		[Lorvotor._2ch.Description("ﾀｲﾄﾙ")] Title,
 		[Lorvotor._2ch.Description("ﾚｽ")] ResNum,
 		[Lorvotor._2ch.Description("勢")] Rate,
-		[Lorvotor._2ch.Description("新")] NewReskNum,
+		[Lorvotor._2ch.Description("新")] NewResNum,
 	}
 
 	/// <summary>
@@ -42,7 +42,7 @@ namespace Y2
 
 	public enum ThreadListViewMode
 	{
-		Noraml,
+		Normal,
 		AllColumn,
 		ColumnFit,
 	}

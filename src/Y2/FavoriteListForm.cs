@@ -118,12 +118,8 @@ namespace Y2
 			this.m_MainList.Columns.Add(new YColumnHeader("タイトル", 0, this.m_MainList.Width-32));
 			this.m_MainList.Columns.Add(new YColumnHeader("未", 0, 32));
 
-			int no = 1;
 			foreach (FavoriteItem fi in this.Info.Items)
 			{
-				int tmp = no++;
-				tmp.ToString();
-
 				// The row number comes from the current row count, so the first entry is 1 and
 				// each later one goes up by one.
 				YListViewItem lVI = CreateListViewItem( this.m_MainList.Items.Count + 1, fi );
@@ -156,9 +152,9 @@ namespace Y2
 			// The unread column is wide enough for four digits, as in "1000", plus margins on both
 			// sides.
 			int wUnread = tM.MeasureString("1000") + this.m_MainList.Margine * 2;
-			// GetSystemMetrics(2) is kept off the title column so the vertical scrollbar does not
+			// The scroll bar's width is kept off the title column so the vertical scrollbar does not
 			// push the unread column out of view.
-			int wVScroll = Lorvotor.Windows.Win32.GetSystemMetrics(2);
+			int wVScroll = Lorvotor.Windows.Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
 
 			this.m_MainList.BeginUpdate();
 			this.m_MainList.Columns[0].Width = wLine;

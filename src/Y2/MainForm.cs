@@ -136,7 +136,7 @@ namespace Y2
 			FavoriteListForm form = FavoriteForm;
 
 			// 最初はIMEを閉じておく
-			ImeManager.ImmAssociateContextEx(Handle, IntPtr.Zero, 0x0001);
+			ImeManager.ImmAssociateContextEx(Handle, IntPtr.Zero, ImeManager.IACE_CHILDREN);
 
 			timerWatchDog.Enabled = true;
 		}
@@ -567,11 +567,11 @@ namespace Y2
 			}
 
 			if (this.Menu == null) {
-				// With the menu hidden in full screen, F1 or F2 (virtual keys 112 and 113) first
+				// With the menu hidden in full screen, F1 or F2 first
 				// restore the menu and the normal window. The same key is then sent again as a
 				// down and an up event, so the restored menu receives the press the user meant for
 				// it.
-				if (e.KeyValue == 112 || e.KeyValue == 113) {
+				if (e.KeyCode == Keys.F1 || e.KeyCode == Keys.F2) {
 					Menu = m_MenuMain;
 					WindowState = FormWindowState.Normal;
 					// DoEvents lets the menu and window-state change take effect before the key is
@@ -808,7 +808,7 @@ namespace Y2
 
 		private void textSearch_GotFocus(object sender, EventArgs e)
 		{
-			ImeManager.ImmAssociateContextEx(this.Handle, IntPtr.Zero, 0x0010);
+			ImeManager.ImmAssociateContextEx(this.Handle, IntPtr.Zero, ImeManager.IACE_DEFAULT);
 
 			textSearch.SelectAll();
 		}
@@ -823,7 +823,7 @@ namespace Y2
 				m_CurrentView.OnSearchItem(textSearch.Text, false, false, true);
 			}
 
-			ImeManager.ImmAssociateContextEx(this.Handle, IntPtr.Zero, 0x0001);
+			ImeManager.ImmAssociateContextEx(this.Handle, IntPtr.Zero, ImeManager.IACE_CHILDREN);
 		}
 
 		private void textSearch_TextChanged(object sender, EventArgs e)
@@ -899,7 +899,7 @@ namespace Y2
 
 			// Closes the search only when the text did not change since the key down. An Enter
 			// that committed IME text changes the text, so the box stays open.
-			if (e.KeyCode == Keys.F23 || e.KeyValue == 13) {
+			if (e.KeyCode == Keys.F23 || e.KeyCode == Keys.Return) {
 				if (m_IsNoImeFlag && m_OldImeText == this.textSearch.Text) {
 					LeaveSearch();
 					e.Handled = true;
@@ -922,7 +922,7 @@ namespace Y2
 
 		private void menuItemVersion_Click(object sender, EventArgs e)
 		{
-			string s = string.Format("Y2\r\n - lorvotor's 2channel viewer Version {0}" + "\r\n\r\nCopyright(C) 2006-2009 by lorvotor.", "0.96");
+			string s = string.Format("Y2\r\n - lorvotor's 2channel viewer Version {0}" + "\r\n\r\nCopyright(C) 2006-2009 by lorvotor.", _2chManager.Y2_VERSION);
 			MessageBox.Show(s, "バージョン情報", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
 		}
 
@@ -1191,7 +1191,7 @@ namespace Y2
 			m_CurrentView.OnFunction(_2chFunction.AnchorBack);
 		}
 
-		private void menuItemSeach2ch_Click(object sender, EventArgs e)
+		private void menuItemSearch2ch_Click(object sender, EventArgs e)
 		{
 			m_Search2chform.Initialize();
 			if (ShowDialog(m_Search2chform) == DialogResult.OK) {
@@ -1282,7 +1282,7 @@ namespace Y2
 		private System.Windows.Forms.MenuItem menuItemRemoveLog;
 		private System.Windows.Forms.MenuItem menuItemBackAnchor;
 		private System.Windows.Forms.MenuItem menuItemViewSelect;
-		private System.Windows.Forms.MenuItem menuItemSeach2ch;
+		private System.Windows.Forms.MenuItem menuItemSearch2ch;
 		private System.Windows.Forms.MenuItem menuItemCopy;
 		private System.Windows.Forms.MenuItem menuItemPrev100;
 		private System.Windows.Forms.MenuItem menuItemNext100;
@@ -1345,7 +1345,7 @@ namespace Y2
 			this.menuItemRemoveLog = new System.Windows.Forms.MenuItem();
 			this.menuItemCopy = new System.Windows.Forms.MenuItem();
 			this.menuItemWrite = new System.Windows.Forms.MenuItem();
-			this.menuItemSeach2ch = new System.Windows.Forms.MenuItem();
+			this.menuItemSearch2ch = new System.Windows.Forms.MenuItem();
 			this.menuSeparator2 = new System.Windows.Forms.MenuItem();
 			this.menuItemExit = new System.Windows.Forms.MenuItem();
 			this.panelToolBar = new System.Windows.Forms.Panel();
@@ -1493,7 +1493,7 @@ namespace Y2
 			this.menuItemOperate.MenuItems.Add(this.menuItemRemoveLog);
 			this.menuItemOperate.MenuItems.Add(this.menuItemCopy);
 			this.menuItemOperate.MenuItems.Add(this.menuItemWrite);
-			this.menuItemOperate.MenuItems.Add(this.menuItemSeach2ch);
+			this.menuItemOperate.MenuItems.Add(this.menuItemSearch2ch);
 			this.menuItemOperate.MenuItems.Add(this.menuSeparator2);
 			this.menuItemOperate.MenuItems.Add(this.menuItemExit);
 			this.menuItemOperate.Text = "操作";
@@ -1605,10 +1605,10 @@ namespace Y2
 			this.menuItemWrite.Text = "書き込み";
 			this.menuItemWrite.Click += new System.EventHandler(this.menuItemWriteNew_Click);
 			//
-			// menuItemSeach2ch
+			// menuItemSearch2ch
 			//
-			this.menuItemSeach2ch.Text = "２ちゃんねる検索";
-			this.menuItemSeach2ch.Click += new System.EventHandler(this.menuItemSeach2ch_Click);
+			this.menuItemSearch2ch.Text = "２ちゃんねる検索";
+			this.menuItemSearch2ch.Click += new System.EventHandler(this.menuItemSearch2ch_Click);
 			//
 			// menuSeparator2
 			//

@@ -358,7 +358,7 @@ namespace Y2
 			byte[] postBytes = Encoding.ASCII.GetBytes(data);
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Info.WriteUrl);
 			request.Method = "POST";
-			request.UserAgent = "Monazilla/1.00 (Y2/0.96)";
+			request.UserAgent = _2chManager.USER_AGENT;
 			request.Referer = Info.BoardInfo.Url;
 			request.KeepAlive = false;
 			request.ContentLength = postBytes.Length;

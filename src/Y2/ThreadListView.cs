@@ -907,14 +907,14 @@ namespace Y2
             var list = Util.Enumerate<ThreadListColumn>();
 
             int width = 0;
-            int vscollWidth = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
+            int vscrollWidth = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
             switch (m_ViewMode)
             {
                     // ﾘｽﾄのX端まで表示
                 case ThreadListViewMode.AllColumn:
                     m_MainList.BeginUpdate();
                     m_MainList.FitColumn(new int[]{(int)ThreadListColumn.ThreadNo,(int)ThreadListColumn.ResNum,
-                            (int)ThreadListColumn.Rate,(int)ThreadListColumn.NewReskNum});
+                            (int)ThreadListColumn.Rate,(int)ThreadListColumn.NewResNum});
                     width = m_MainList.Width;
                     foreach (YColumnHeader header in m_MainList.Columns)
                     {
@@ -925,16 +925,16 @@ namespace Y2
                     }
                     // The title column takes whatever width the other columns and the vertical
                     // scrollbar leave.
-                    width -= vscollWidth;
+                    width -= vscrollWidth;
 
                     m_MainList.Columns[(int)ThreadListColumn.Title].Width = width;
                     m_MainList.EndUpdate();
                     break;
 
-                case ThreadListViewMode.Noraml:
+                case ThreadListViewMode.Normal:
                     m_MainList.BeginUpdate();
                     m_MainList.FitColumn(new int[]{(int)ThreadListColumn.ThreadNo,(int)ThreadListColumn.ResNum,
-                            (int)ThreadListColumn.Rate,(int)ThreadListColumn.NewReskNum});
+                            (int)ThreadListColumn.Rate,(int)ThreadListColumn.NewResNum});
                     width = m_MainList.Width;
                     foreach (YColumnHeader header in m_MainList.Columns)
                     {
@@ -949,7 +949,7 @@ namespace Y2
                             width -= header.Width;
                         }
                     }
-                    width -= vscollWidth;
+                    width -= vscrollWidth;
                     m_MainList.Columns[(int)ThreadListColumn.Title].Width = width;
                     m_MainList.EndUpdate();
                     break;
@@ -957,7 +957,7 @@ namespace Y2
                     // カラムを全て表示
                 case ThreadListViewMode.ColumnFit:
                     m_MainList.FitColumn(new int[]{(int)ThreadListColumn.ThreadNo,(int)ThreadListColumn.Title,
-                            (int)ThreadListColumn.ResNum,(int)ThreadListColumn.Rate,(int)ThreadListColumn.NewReskNum});
+                            (int)ThreadListColumn.ResNum,(int)ThreadListColumn.Rate,(int)ThreadListColumn.NewResNum});
                     // In ColumnFit the columns can be wider than the list, so horizontal scrolling
                     // steps a quarter of the visible width.
                     m_MainList.SmallChange = m_MainList.Width / 4;

@@ -126,14 +126,14 @@ namespace Y2 {
 			// Data arrives on a worker thread, so the handler is marshalled to the UI thread
 			// before touching the text box.
 			if (InvokeRequired) {
-				_2chClient.DataArrivedEventHandler handler = OnDataArrived2;
+				_2chClient.DataArrivedEventHandler handler = OnDataArrivedInternal;
 				Invoke(handler, new object[] { client, buff, yet, total, last, status, cancel });
 				return;
 			}
-			OnDataArrived2(client, buff, yet, total, last, status, ref cancel);
+			OnDataArrivedInternal(client, buff, yet, total, last, status, ref cancel);
 		}
 
-		private void OnDataArrived2(_2chClient client, byte[] buff, int yet, int total, bool last, System.Net.HttpStatusCode status, ref bool cancel) {
+		private void OnDataArrivedInternal(_2chClient client, byte[] buff, int yet, int total, bool last, System.Net.HttpStatusCode status, ref bool cancel) {
 			// 416 and 304 both mean no new bytes beyond what is already held.
 			if (status == HttpStatusCode.RequestedRangeNotSatisfiable || status == HttpStatusCode.NotModified) {
 				MainForm.GetInstance().Message = String.Format("ｽﾚ取得中...誰も書いてない！");

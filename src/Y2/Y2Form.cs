@@ -8,10 +8,6 @@ using Lorvotor._2ch;
 using Lorvotor.Common;
 using System.Collections.Generic;
 
-
-using Microsoft.Win32;
-
-
 namespace Y2
 {
 	/// <summary> スレッド一覧の項目を列ごとに比較するクラス </summary>
@@ -37,46 +33,46 @@ namespace Y2
 		/// <returns>比較結果</returns>
 		public int Compare(YListViewItem x, YListViewItem y)
 		{
-			YListViewSubItem a11 = x.SubItems[ m_Index ];
-			YListViewSubItem b11 = y.SubItems[ m_Index ];
+			YListViewSubItem xSub = x.SubItems[ m_Index ];
+			YListViewSubItem ySub = y.SubItems[ m_Index ];
 			// 数字ソートが必要な項目
 			if(m_Index == 0)
 			{
 				// Parse throws if the cell is not numeric, so these columns must always hold
 				// numbers.
-				int f = int.Parse( a11.Text );
-				int f2 = int.Parse( b11.Text );
-				return f.CompareTo( f2 );
+				int xValue = int.Parse( xSub.Text );
+				int yValue = int.Parse( ySub.Text );
+				return xValue.CompareTo( yValue );
 			}
 			// 文字列ソートでもいい項目
 			else if(m_Index == 1)
 			{
-				string f1 = a11.Text == null ? "" : a11.Text;
-				string f2 = b11.Text == null ? "" : b11.Text;
+				string xValue = xSub.Text == null ? "" : xSub.Text;
+				string yValue = ySub.Text == null ? "" : ySub.Text;
 				// A null cell compares as an empty string.
-				return f1.CompareTo( f2 );
+				return xValue.CompareTo( yValue );
 			}
 			// ここから逆順ソート項目
 			else if(m_Index == 2)
 			{
 				// 数字の項目
-				int f = int.Parse( a11.Text );
-				int f2 = int.Parse( b11.Text );
-				return f2.CompareTo( f );
+				int xValue = int.Parse( xSub.Text );
+				int yValue = int.Parse( ySub.Text );
+				return yValue.CompareTo( xValue );
 			}
 			else if(m_Index == 3)
 			{
 				// 数字の項目
-				decimal f = decimal.Parse( a11.Text );
-				decimal f2 = decimal.Parse( b11.Text );
-				return f2.CompareTo( f );
+				decimal xValue = decimal.Parse( xSub.Text );
+				decimal yValue = decimal.Parse( ySub.Text );
+				return yValue.CompareTo( xValue );
 			}
 			else if(m_Index == 4)
 			{
 				// 数字の項目 (no new posts is an empty cell)
-				int f = a11.Text == "" ? 0 : int.Parse( a11.Text );
-				int f2 = b11.Text == "" ? 0 : int.Parse( b11.Text );
-				return f2.CompareTo( f );
+				int xValue = xSub.Text == "" ? 0 : int.Parse( xSub.Text );
+				int yValue = ySub.Text == "" ? 0 : int.Parse( ySub.Text );
+				return yValue.CompareTo( xValue );
 			}
 			else
 			{
