@@ -154,7 +154,7 @@ namespace Y2
 			int wUnread = tM.MeasureString("1000") + this.m_MainList.Margine * 2;
 			// The scroll bar's width is kept off the title column so the vertical scrollbar does not
 			// push the unread column out of view.
-			int wVScroll = Lorvotor.Windows.Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
+			int wVScroll = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
 
 			this.m_MainList.BeginUpdate();
 			this.m_MainList.Columns[0].Width = wLine;

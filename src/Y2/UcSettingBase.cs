@@ -58,7 +58,7 @@ namespace Y2
                 return;
             }
             InitSetting();
-            int vsWidth = Lorvotor.Windows.Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
+            int vsWidth = Win32.GetSystemMetrics(Win32.SM_CXVSCROLL);
 
             this.SuspendLayout();
             // Rows start at 1. Layout stops at the first number missing a label or a control, and
