@@ -141,6 +141,45 @@ namespace Y2.Tests
 				next.Dispose();
 			});
 		}
+
+		[Fact]
+		public void ANumberOutOfRangeOrEmptyWarnsOnceAndCanBeCorrected()
+		{
+			App.Ui(() =>
+			{
+				App.Fresh();
+				MainForm form = App.Start();
+				int boxes = 0;
+				TextBox history = null;
+				App.Answer(f =>
+				{
+					history = App.Field<YNumericBox>(Page<UcSettingSystem>(f), "numericBox2");
+					history.Focus();
+					history.Text = "123";
+					App.Key(form, Keys.Tab);
+					Assert.Equal(1, boxes);
+					Assert.True(history.Focused);
+					history.Text = "";
+					App.Key(form, Keys.Tab);
+					Assert.Equal(2, boxes);
+					App.Field<MenuItem>(f, "menuItemOk").PerformClick();
+				}, box =>
+				{
+					boxes++;
+					Assert.Equal("数値が入力範囲外です。(1-16)", App.MessageText(box));
+					box.Close();
+				}, box =>
+				{
+					// the number corrected, so that a box shown again in turn ends there
+					boxes++;
+					history.Text = "4";
+					box.Close();
+				});
+				App.Click(form, "menuItemSetting");
+				Assert.Equal(4, _2chManager.Instance.Config.HistoryMax);
+				App.Exit(form);
+			});
+		}
 	
 		[Fact]
 		public void SetConfigToObjectCopiesTheViewSettingsOntoWhatHasThem()

@@ -15,6 +15,9 @@ namespace Lorvotor.Windows
 		private decimal m_Increment = 1;
 		private int m_DecimalPlaces = 0;
 		private decimal m_OldValue = 0;
+		// Set when the range box shows, cleared when a number box's text changes, so that the
+		// focus moving to and fro as the box closes, here or in the next box, shows it only once.
+		private static bool s_Warned = false;
 
 		public decimal Value
 		{
@@ -212,8 +215,9 @@ namespace Lorvotor.Windows
 			m_OldValue = Value;
 		}
 		/// <summary>
-		/// Out-of-range, over-precise or unparsable text beeps, shows the range and takes focus
-		/// back; the event fires only if the value differs from what it was on focus.
+		/// Out-of-range, over-precise or unparsable text beeps, shows the range (once until a text
+		/// changes) and takes focus back; the event fires only if the value differs from what it
+		/// was on focus.
 		/// </summary>
 		protected override void OnLostFocus(EventArgs e)
 		{
@@ -236,8 +240,9 @@ namespace Lorvotor.Windows
 			{
 				notify = true;
 			}
-			if(notify)
+			if(notify && !s_Warned)
 			{
+				s_Warned = true;
 				Win32.Beep();
 				MessageBox.Show(string.Format("数値が入力範囲外です。({0}-{1})", m_Minimum, m_Maximum),"入力エラー",MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
 				this.Focus();
@@ -246,6 +251,7 @@ namespace Lorvotor.Windows
 		protected override void OnTextChanged(EventArgs e)
 		{
 			base.OnTextChanged (e);
+			s_Warned = false;
 			// Drops everything but digits (and '.' when decimals are allowed, '-' when the minimum is
 			// below zero); setting Text raises
 			// TextChanged again, and that second pass changes nothing.
